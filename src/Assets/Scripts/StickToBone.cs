@@ -1,0 +1,26 @@
+using UnityEngine;
+
+public class StickToBone : MonoBehaviour
+{
+	public Transform target;
+	Vector3 offset;
+
+	void Awake() {
+		offset = transform.position - target.position;
+	}
+
+	// Use this for initialization
+	void Start ()
+	{
+	}
+	
+	// Update is called once per frame
+	void Update ()
+	{
+	}
+
+	void LateUpdate() {
+		transform.position = target.position + offset;
+		transform.rotation = target.rotation;
+	}
+}

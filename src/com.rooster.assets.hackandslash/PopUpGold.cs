@@ -1,0 +1,44 @@
+using LitJson;
+using Rooster;
+using UnityEngine;
+using Rooster.UI;
+
+public class PopUpGold : PopUpBase
+{
+	public ListItemGold item;
+
+	public override void Close ()
+	{
+		base.Close ();
+		GUIManager.instance.ZoomTo (GUIManager.instance.formGold.zoomRect);
+	}
+
+	public override void Open ()
+	{
+		base.Open ();
+	}
+
+	public override void OnClickYes ()
+	{
+		base.OnClickYes ();
+		string sku = item.itemData ["sku"].ToString ();
+		Singleton<InAppManager>.Instance.PurchaseProduct (sku, delegate (PurchaseCallBack shop) {
+			if (shop.success) {
+				OnIapDone ();
+				Singleton<GoogleAnalyticManager>.Instance.ReportEvent (EventCategory.InAppSuccess, "sku: " + sku + "; gold: " + ConfigManager.DATA_GAMESAVE ["gold"].ToInt ());
+			} else {
+				Singleton<GoogleAnalyticManager>.Instance.ReportEvent (EventCategory.InAppFail, sku);
+
+				GUIManager.instance.popUpMisc.ShowPopUp ("UNSUCCESSFUL", "Something went wrong, purchase did not succeed.", null, false, 0.7f);
+			}
+		});
+	}
+
+	public void OnIapDone ()
+	{
+		ConfigManager.AddGold (item.itemData ["gold"].ToFloat ());
+
+		AudioManager.instance.OnGoldBought ();
+		GUIManager.instance.popUpMisc.ShowPopUp ("GOLD RECEIVED", "You have successfully purchased\n<color=yellow><size=90>" + item.itemData ["gold"].ToFloat () + "</size> GOLD</color>", null, true, 0.7f);
+	}
+}
