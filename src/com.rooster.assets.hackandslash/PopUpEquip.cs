@@ -82,7 +82,7 @@ public class PopUpEquip : PopUpBase
 	{
 		if (ConfigManager.DATA_GAMESAVE ["gold"].ToFloat () >= cost) {
 			ConfigManager.AddEmblem (eId);
-			ConfigManager.AddGold (cost, false);
+			ConfigManager.AddGold (-cost, false);
 			ConfigManager.SaveGame ();
 			base.OnClickYes ();
 			GUIManager.instance.formEquip.OnItemClicked (eId, null);

@@ -1,6 +1,7 @@
 using LitJson;
 using Rooster;
 using UnityEngine.UI;
+using UnityEngine;
 
 public class PopUpUpgrade : PopUpBase
 {
@@ -47,7 +48,7 @@ public class PopUpUpgrade : PopUpBase
 			} else
 				return;
 			
-			ConfigManager.AddGold (cost, false);
+			ConfigManager.AddGold (-cost, false);
 			ConfigManager.SaveGame ();
 
 			base.OnClickYes ();

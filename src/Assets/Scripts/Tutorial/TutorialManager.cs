@@ -274,7 +274,7 @@ public class TutorialManager : MonoBehaviour {
 			}else if(handType == "hold"){
 				hand.PlayAnimHold();
 			}else if(handType == "doubletap"){
-				hand.PlayAnimTap(doubleTap:true);
+				hand.PlayAnimTap(isDouble:true);
 			}
 		}else{
 			hand.gameObject.SetActive(false);
@@ -287,20 +287,20 @@ public class TutorialManager : MonoBehaviour {
 				case TutorialAction.MoveBackward:
 					GameManager.instance.char0.canMoveX = true;
 					GameManager.instance.char0.dashXOverride = new float[2]{GameManager.instance.char0.spawnX-1.5f, GameManager.instance.char0.spawnX-1.5f};
-					focusBox.FocusOn (new Vector3(GameManager.instance.char0.spawnX-1.5f, GameManager.instance.char0.transform.position.y, 0), new Vector2(200, 200), noBG:true);
+					focusBox.FocusOn (new Vector3(GameManager.instance.char0.spawnX-1.5f, GameManager.instance.char0.transform.position.y, 0), new Vector2(200, 200));
 					break;
 				case TutorialAction.MoveForward:
 					GameManager.instance.char0.canMoveX = true;
 					GameManager.instance.char0.dashXOverride = new float[2]{GameManager.instance.char0.spawnX, GameManager.instance.char0.spawnX};
-					focusBox.FocusOn (new Vector3(GameManager.instance.char0.spawnX, GameManager.instance.char0.transform.position.y, 0), new Vector2(200, 200), noBG:true);
+					focusBox.FocusOn (new Vector3(GameManager.instance.char0.spawnX, GameManager.instance.char0.transform.position.y, 0), new Vector2(200, 200));
 					break;
 				case TutorialAction.MoveUp:
 					GameManager.instance.char0.canMoveY1 = true;
-					focusBox.FocusOn (new Vector3(GameManager.instance.char0.spawnX, GameManager.height1, 0), new Vector2(200, 200), noBG:true);
+					focusBox.FocusOn (new Vector3(GameManager.instance.char0.spawnX, GameManager.height1, 0), new Vector2(200, 200));
 					break;
 				case TutorialAction.MoveDown:
 					GameManager.instance.char0.canMoveY0 = true;
-					focusBox.FocusOn (new Vector3(GameManager.instance.char0.spawnX, GameManager.height0, 0), new Vector2(200, 200), noBG:true);
+					focusBox.FocusOn (new Vector3(GameManager.instance.char0.spawnX, GameManager.height0, 0), new Vector2(200, 200));
 					break;
 				case TutorialAction.SelectSkill1:
 					GameManager.instance.char0.canSkill0 = true;
@@ -374,7 +374,7 @@ public class TutorialManager : MonoBehaviour {
 					if(GameManager.instance.char1.heightLevel != 0){
 						GameManager.instance.char1.ToZone0(GameManager.instance.char1.transform.position.x);
 					}
-					focusBox.FocusOn (new Vector3(GameManager.instance.char0.spawnX + GameManager.instance.char0.minDashRangeOverride, GameManager.instance.char0.transform.position.y, 0), new Vector2(200, 200), noBG:true);
+					focusBox.FocusOn (new Vector3(GameManager.instance.char0.spawnX + GameManager.instance.char0.minDashRangeOverride, GameManager.instance.char0.transform.position.y, 0), new Vector2(200, 200));
 					break;
 				case TutorialAction.AttackMelee:
 					GameManager.instance.char0.canMoveX = true;
@@ -395,7 +395,7 @@ public class TutorialManager : MonoBehaviour {
 					if(GameManager.instance.char1.heightLevel != 0){
 						GameManager.instance.char1.ToZone0(GameManager.instance.char1.spawnX);
 					}
-					focusBox.FocusOn (new Vector3(GameManager.instance.char0.spawnX + 1, GameManager.instance.char0.transform.position.y, 0), new Vector2(200, 200), noBG:true);
+					focusBox.FocusOn (new Vector3(GameManager.instance.char0.spawnX + 1, GameManager.instance.char0.transform.position.y, 0), new Vector2(200, 200));
 					break;
 				case TutorialAction.UseHeavy:
 					GameManager.instance.char0.canMoveX = true;
@@ -407,7 +407,7 @@ public class TutorialManager : MonoBehaviour {
 					}
 
 					heavyAttackHint.SetActive(true);
-					hand.PlayAnimSwipe();
+					hand.PlayAnimSwipe(hand.twnPos_hand.from, hand.twnPos_hand.to);
 					focusBox.FocusOn (heavyAttackHintAnchor, new Vector2(500, 200));
 					break;
 			}

@@ -1213,7 +1213,7 @@ public class BaseCharacter : MonoBehaviour
 							GameManager.instance.targetLock.LaserPoint(currentHardPoint.position, oriFirePos, 1.1f * skillDataSmall.rayHeight * ((this.totalMedChargeMult - 1)/(skillDataSmall.maxMult - 1) + 1), true);
 						}
 						else if (skillDataSmall.type == "throw") {
-							GameManager.instance.targetLock.LaserPoint(scatterAimRot.position, oriFirePos, (skillDataSmall.spread + skillDataSmall.spreadPerMult * ((this.totalMedChargeMult - 1)/(skillDataSmall.maxMult - 1)) + 1) * 5 * (scatterAimRot.position - oriFirePos).magnitude);
+							GameManager.instance.targetLock.LaserPoint(scatterAimRot.position, oriFirePos, (skillDataSmall.spread + skillDataSmall.spreadPerMult * ((this.totalMedChargeMult - 1)/(skillDataSmall.maxMult - 1)) + 1) * 5 * (scatterAimRot.position - oriFirePos).magnitude, false);
 						}
 						else {
 							GameManager.instance.targetLock.HideLaserPoint ();

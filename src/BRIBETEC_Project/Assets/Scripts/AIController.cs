@@ -187,7 +187,7 @@ public class AIController : MonoBehaviour {
 
         availableSkills = new List<string> ();
         for (int i = 0; i < ConfigManager.DATA_GAMESAVE["bosses"][targetBC.name]["small"].Count; i++) {
-            string tempSkillId = ConfigManager.DATA_GAMESAVE["bosses"][targetBC.name]["small"].ToString ();
+            string tempSkillId = ConfigManager.DATA_GAMESAVE["bosses"][targetBC.name]["small"][i].ToString ();
             availableSkills.Add (tempSkillId);
         }
     }

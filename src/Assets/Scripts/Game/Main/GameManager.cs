@@ -474,7 +474,7 @@ public class GameManager : BaseGameObject {
 				isDroppingEmblem=false;
 
 				Debug.Log("EMBLEM DROPPED!! "+emblemId1);
-				ConfigManager.AddGoldGained( ConfigManager.DATA_GAMESAVE["emblem"][droppedEmblem]["price"].ToFloat() );
+				ConfigManager.AddGoldGained( ConfigManager.CONFIG_Equips["emblem"][emblemId1]["price"].ToFloat() );
 				ConfigManager.DATA_GAMESAVE["droppedEmblem"]=true;
 
 				ConfigManager.AddEmblem(emblemId1);
@@ -1470,7 +1470,7 @@ public class GameManager : BaseGameObject {
 		
 		GameObject go=PoolManager.GetObject("Prefabs/Effects/CritEffect",false);
 		go.transform.SetParent(critContainer);
-		go.transform.ZeroToParent(isUI:false,isScale:true,widgetsOnly:true);
+		go.transform.ZeroToParent(scale:true);
 		go.transform.position=pos;
 		go.GetComponent<TweenAlpha>().ResetToBeginning();
 		go.GetComponent<TweenAlpha>().PlayForward();
@@ -1490,7 +1490,7 @@ public class GameManager : BaseGameObject {
 		
 		GameObject go=PoolManager.GetObject("Prefabs/Effects/MissEffect",false);
 		go.transform.SetParent(critContainer);
-		go.transform.ZeroToParent(isUI:false,isScale:true,widgetsOnly:true);
+		go.transform.ZeroToParent(scale:true);
 		go.transform.position=pos;
 		go.GetComponent<TweenAlpha>().ResetToBeginning();
 		go.GetComponent<TweenAlpha>().PlayForward();

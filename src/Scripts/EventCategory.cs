@@ -1,0 +1,25 @@
+public enum EventCategory
+{
+    TutorialFinished,
+    TutorialSkipped,
+    GiftReceived,
+    InAppSuccess,
+    InAppFail,
+    LevelEnds,
+    FormGoldOpened,
+    NewStory,
+    UpgradeStat,
+    BuyEmblem,
+    FBInviteSuccess,
+    AchievementProceed,
+    AchievementUnlocked,
+    AdmobInterRequestSuccess,
+    AdmobInterRequestFailed,
+    AdmobInterOpen,
+    AdmobInterClosing,
+    AdmobInterClosed,
+    AdmobVideoSuccess,
+    AdmobVideoFailed,
+    AdmobVideoOpen,
+    AdmobVideoClose
+}

@@ -1,0 +1,4 @@
+// The studio's UI namespace, imported by the popups.
+namespace Rooster.UI
+{
+}

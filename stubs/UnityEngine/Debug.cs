@@ -1,0 +1,23 @@
+// Stand-in for Unity's Debug: the log goes to standard output.
+using System;
+
+namespace UnityEngine
+{
+    public static class Debug
+    {
+        public static void Log(object message)
+        {
+            Console.WriteLine(message == null ? "Null" : message.ToString());
+        }
+
+        public static void LogError(object message)
+        {
+            Console.WriteLine("Error: " + (message == null ? "Null" : message.ToString()));
+        }
+
+        public static void LogException(Exception exception)
+        {
+            Console.WriteLine("Exception: " + exception);
+        }
+    }
+}
