@@ -30,15 +30,11 @@ namespace UnityEngine
 
     public class AnimationCurve
     {
-        readonly List<Keyframe> list = new List<Keyframe>();
+        List<Keyframe> list = new List<Keyframe>();
 
         public AnimationCurve(params Keyframe[] keys)
         {
             this.keys = keys;
-        }
-
-        public AnimationCurve()
-        {
         }
 
         // A copy; changing it needs the setter or MoveKey, as in Unity.
@@ -54,26 +50,6 @@ namespace UnityEngine
                 }
                 list.Sort((p, q) => p.time.CompareTo(q.time));
             }
-        }
-
-        public int length { get { return list.Count; } }
-
-        public Keyframe this[int index] { get { return list[index]; } }
-
-        public int AddKey(Keyframe key)
-        {
-            if (list.Exists(k => k.time == key.time))
-            {
-                return -1;
-            }
-            list.Add(key);
-            list.Sort((p, q) => p.time.CompareTo(q.time));
-            return list.IndexOf(key);
-        }
-
-        public int AddKey(float time, float value)
-        {
-            return AddKey(new Keyframe(time, value));
         }
 
         // Replaces the key at index and returns its index after re-sorting.
@@ -128,16 +104,6 @@ namespace UnityEngine
                 return new AnimationCurve(new Keyframe(timeStart, valueStart));
             }
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd)
-            {
-                return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            }
-            float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
         }
     }
 }
