@@ -1,0 +1,93 @@
+using System.Collections;
+using System.Collections.Generic;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+public class ConfigTests
+{
+    // The boot objects as the first scene holds them: the Play Games manager (its three boards) and the config manager.
+    internal static void Boot()
+    {
+        var gps = Wiring.Make<GPSManager>();
+        gps.LeaderBoards = new List<string> { "config.story", "config.power", "config.worth" };
+        gps.gameObject.SetActive(true);
+        Wiring.Make<ConfigManager>().gameObject.SetActive(true);
+    }
+
+    [Fact]
+    public void SaveKeepsGoldAndEmblemsAcrossBoots()
+    {
+        Host.Reset();
+        PlayerPrefs.DeleteAll();
+        Boot();
+        Assert.True(PlayerPrefs.HasKey("GameSave"));
+        ConfigManager.AddEmblem("Wolf");
+        ConfigManager.AddEmblem("Wolf");
+        ConfigManager.AddGold(250);
+
+        Host.Reset();
+        Boot();
+
+        Assert.Equal(750, ConfigManager.DATA_GAMESAVE["gold"].ToInt());
+        Assert.Equal(2, ConfigManager.DATA_GAMESAVE["equipped"]["emblems"]["Wolf"].ToInt());
+        Assert.Equal(250, ConfigManager.GoldGained);
+    }
+
+    [Fact]
+    public void OlderSaveGetsTheDefaultsItLacks()
+    {
+        Host.Reset();
+        PlayerPrefs.DeleteAll();
+        JsonData old = ConfigManager.LoadConfig("GameSave");
+        ((IDictionary)old).Remove("rep");
+        ((IDictionary)old["upgrades"]).Remove("Mana");
+        old["gold"] = 42;
+        old["upgrades"]["Health"] = 3;
+        PlayerPrefs.SetString("GameSave", old.ToJson());
+
+        Boot();
+
+        JsonData save = ConfigManager.DATA_GAMESAVE;
+        Assert.Equal(42, save["gold"].ToInt());
+        Assert.Equal(3, save["upgrades"]["Health"].ToInt());
+        Assert.Equal(50, save["rep"].ToInt());
+        Assert.Equal(0, save["upgrades"]["Mana"].ToInt());
+    }
+
+    [Fact]
+    public void RatingsScoresAndBalancesFollowTheirRules()
+    {
+        Host.Reset();
+        PlayerPrefs.DeleteAll();
+        Boot();
+        JsonData save = ConfigManager.DATA_GAMESAVE;
+
+        Assert.Equal(30f, ConfigManager.GetUpgradeAmount("Health", 5));
+        Assert.Equal(100, ConfigManager.GetPowerRating());
+        save["upgrades"]["Mana"] = 2;
+        save["equipped"]["emblem"] = "Bear";
+        save["equipped"]["emblems"]["Bear"] = 3;
+        Assert.Equal(10f, ConfigManager.GetCurrentUpgradeAmount("Mana"));
+        // Mana 2 x 5; Bear's Health 10 and Armor 8, each extra emblem adds 1 (2 for the first stat).
+        Assert.Equal(100 + 10 + (10 + 4) + (8 + 2), ConfigManager.GetPowerRating());
+
+        save["story"]["score"][0] = 120;
+        save["story"]["score"][3] = 30;
+        Assert.Equal(150f, ConfigManager.GetStoryScore());
+
+        ConfigManager.AddGold(300);
+        ConfigManager.AddGold(-100);
+        Assert.Equal(700, save["gold"].ToInt());
+        Assert.Equal(300, ConfigManager.GoldGained);
+
+        ConfigManager.AddRep(-80);
+        Assert.Equal(0, save["rep"].ToInt());
+
+        for (int i = 0; i < ConfigManager.maxEmblemQuantity + 2; i++)
+        {
+            ConfigManager.AddEmblem("Tiger");
+        }
+        Assert.Equal(ConfigManager.maxEmblemQuantity, save["equipped"]["emblems"]["Tiger"].ToInt());
+    }
+}

@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.RegularExpressions;
+using GooglePlayGames;
+using OnePF;
+using Rooster;
+using UnityEngine;
+using Xunit;
+
+public class ServiceTests
+{
+    // Runs the action with standard output (where the log and the log-only services write) captured.
+    static string Log(Action action)
+    {
+        var log = new StringWriter();
+        TextWriter stdout = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(stdout);
+        }
+        return log.ToString();
+    }
+
+    static void Clean()
+    {
+        Host.Reset();
+        PlayerPrefs.DeleteAll();
+        Social.Active = null;
+    }
+
+    [Fact]
+    public void UnpaidPurchaseFailsAndPaidOneSucceedsAndIsConsumed()
+    {
+        Clean();
+        var shop = Wiring.Make<InAppManager>();
+        shop.skuListAndroid = new List<string> { "gold_pack_1" };
+        shop.gameObject.SetActive(true);
+        Host.Step();
+        PurchaseCallBack result = null;
+
+        shop.PurchaseProduct("gold_pack_1", r => result = r);
+        Assert.False(result.success);
+
+        result = null;
+        OpenIAB.PayPurchases = true;
+        string log;
+        try
+        {
+            log = Log(() => shop.PurchaseProduct("gold_pack_1", r => result = r));
+        }
+        finally
+        {
+            OpenIAB.PayPurchases = false;
+        }
+        Assert.True(result.success);
+        Assert.Contains("consumePurchaseSucceededEvent: SKU:gold_pack_1", log);
+    }
+
+    [Fact]
+    public void InterstitialIsShownOnlyWhenTheConfigAllows()
+    {
+        Clean();
+        var ads = Wiring.Make<AdmobManager>();
+        ads.admobConfig = new AdmobConfig { interShow = false, showType = 0 };
+        ads.gameObject.SetActive(true);
+        Host.Step();
+
+        string log = Log(() =>
+        {
+            ads.RequestInterstitial();
+            ads.ShowInterstitial();
+        });
+        Assert.Contains("ANALYTICS EVENT AdmobInterRequestSuccess", log);
+        Assert.DoesNotContain("AdmobInterOpen", log);
+
+        ads.admobConfig.interShow = true;
+        log = Log(ads.ShowInterstitial);
+        Assert.Contains("ANALYTICS EVENT AdmobInterOpen", log);
+        Assert.Contains("ANALYTICS EVENT AdmobInterClosed", log);
+
+        log = Log(ads.ShowInterstitial);
+        Assert.Contains("Interstitial is not ready yet.", log);
+    }
+
+    [Fact]
+    public void PlayGamesSignsInReportsAndSyncsAchievements()
+    {
+        Clean();
+        var gps = Wiring.Make<GPSManager>();
+        gps.IsActive = true;
+        gps.IsAuthenticate = true;
+        gps.LeaderBoards = new List<string> { "service.story", "service.power", "service.worth" };
+        gps.gameObject.SetActive(true);
+        var configs = Wiring.Make<ConfigManager>();
+        configs.gameObject.SetActive(true);
+        Host.Step();
+        Assert.IsType<PlayGamesPlatform>(Social.Active);
+        Assert.True(Social.localUser.authenticated);
+
+        gps.SetProgressAchievement(Achievement.achievementGamer, 50);
+        gps.UnLockAchievement(Achievement.achievementWoooShiny);
+        ConfigManager.DATA_GAMESAVE["story"]["score"][2] = 75;
+        gps.PutStoryScore();
+        gps.PutPowerRating();
+        ConfigManager.AddGold(40);
+        string log = Log(() =>
+        {
+            foreach (string board in gps.LeaderBoards)
+            {
+                gps.ShowLeaderBoard(board);
+            }
+        });
+        Assert.Contains("service.story (best 75)", log);
+        Assert.Contains("service.power (best 100)", log);
+        Assert.Contains("service.worth (best 40)", log);
+
+        bool? synced = null;
+        configs.BuildAchievements(ok => synced = ok);
+        Assert.True(synced);
+        Assert.True(ConfigManager.CONFIG_ACHIEVEMENTS["achievementWoooShiny"]["isUnlocked"].ToBool());
+        Assert.False(ConfigManager.CONFIG_ACHIEVEMENTS["achievementGamer"]["isUnlocked"].ToBool());
+        Assert.False(ConfigManager.CONFIG_ACHIEVEMENTS["achievementCollector"]["isUnlocked"].ToBool());
+    }
+
+    [Fact]
+    public void FacebookStartsWhatItsFlagsSayAndInvitesReachTheWrapper()
+    {
+        Clean();
+        var fb = Wiring.Make<FBManager>();
+        fb.InitFacebook = true;
+        fb.InitAdFlyer = false;
+        fb.gameObject.SetActive(true);
+        string log = Log(() =>
+        {
+            Host.Step();
+            fb.InviteFriend();
+            Wiring.Make<GUIManager>().OnClickInviteFB();
+        });
+
+        Assert.Contains("RenbeDor: Init", log);
+        Assert.DoesNotContain("AppsFlyer", log);
+        Assert.Equal(2, Regex.Matches(log, "RenbeDor: InviteFB").Count);
+    }
+}
