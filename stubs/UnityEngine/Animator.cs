@@ -7,18 +7,26 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, AnimationClip> clips = new Dictionary<string, AnimationClip>();
         private readonly Dictionary<int, string> currentStates = new Dictionary<int, string>();
+        private readonly Dictionary<int, KeyValuePair<string, int>> playedStates = new Dictionary<int, KeyValuePair<string, int>>();
         private readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         private readonly Dictionary<string, int> ints = new Dictionary<string, int>();
         private readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
 
         // The state's clip is taken to carry the state's name, as the game's controllers are built.
+        // As in Unity, a played state becomes the current one at the animator's next update (the next frame).
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
-            currentStates[layer < 0 ? 0 : layer] = stateName ?? string.Empty;
+            playedStates[layer < 0 ? 0 : layer] = new KeyValuePair<string, int>(stateName ?? string.Empty, Time.s_FrameCount);
         }
 
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
         {
+            KeyValuePair<string, int> played;
+            if (playedStates.TryGetValue(layerIndex, out played) && played.Value < Time.s_FrameCount)
+            {
+                currentStates[layerIndex] = played.Key;
+                playedStates.Remove(layerIndex);
+            }
             string state;
             if (!currentStates.TryGetValue(layerIndex, out state))
             {

@@ -567,9 +567,17 @@ namespace UnityEngine
             Resources.s_Prefabs[path] = prefab;
         }
 
-        // Ends every object without messages and clears all pending work.
+        // Ends every object as an unload does (OnDisable, OnDestroy: handlers the scripts put on statics go too)
+        // and clears all pending work.
         internal static void Reset()
         {
+            foreach (GameObject go in s_Objects.ToArray())
+            {
+                if (!go.m_Destroyed && (object)go.m_Transform.m_Parent == null)
+                {
+                    DestroyGameObject(go);
+                }
+            }
             foreach (GameObject go in s_Objects)
             {
                 go.m_Destroyed = true;

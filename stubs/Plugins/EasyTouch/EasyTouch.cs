@@ -20,6 +20,9 @@ namespace HedgehogTeam.EasyTouch
         const float DoubleTapTime = 0.3f;
         const float DoubleTapDistance = 40f;
 
+        // The layers a touch can pick (the scene's setting; every layer but Ignore Raycast when not set).
+        public int pickableLayers2D = Physics2D.DefaultRaycastLayers;
+
         class Finger
         {
             public Vector2 startPosition;
@@ -115,7 +118,7 @@ namespace HedgehogTeam.EasyTouch
                 lastTapTime = float.NegativeInfinity;
                 Raise(On_DoubleTap, finger);
             }
-            else
+            else if (clock - finger.startTime <= DoubleTapTime) // a long press is no tap
             {
                 lastTapTime = clock;
                 lastTapPosition = finger.position;
@@ -133,12 +136,12 @@ namespace HedgehogTeam.EasyTouch
         }
 
         // The object whose 2D collider lies under the screen point, seen through the main camera.
-        static GameObject Pick(Vector2 screenPosition)
+        GameObject Pick(Vector2 screenPosition)
         {
             Camera cam = Camera.main;
             if (cam == null) return null;
             Vector2 point = cam.ScreenToWorldPoint(new Vector3(screenPosition.x, screenPosition.y, 0f));
-            RaycastHit2D hit = Physics2D.Raycast(point, Vector2.zero, Mathf.Infinity, Physics2D.DefaultRaycastLayers);
+            RaycastHit2D hit = Physics2D.Raycast(point, Vector2.zero, Mathf.Infinity, pickableLayers2D);
             return hit.collider != null ? hit.collider.gameObject : null;
         }
     }
