@@ -130,6 +130,14 @@ public class DuelTests
         gm.remainingGameTime = 0.05f;
         Host.Run(0.2f);
         Assert.Equal(1, gm.char1Score);
+
+        // Health is weighed as a share of each hero's own maximum.
+        Duel.WarmUp();
+        gm.char1.maxHealth = 2 * gm.char0.maxHealth;
+        gm.char1.health = 1.6f * gm.char0.maxHealth;
+        gm.remainingGameTime = 0.05f;
+        Host.Run(0.2f);
+        Assert.Equal(1, gm.char0Score);
     }
 
     [Fact]

@@ -1249,7 +1249,7 @@ public class GameManager : BaseGameObject {
 
 	public void HandleTimeOut() {
 		textTimer.text="00";
-		if (char0.health > char1.health) {
+		if (char0.health/char0.maxHealth > char1.health/char1.maxHealth) {
 			SetWin(char0);
 		} else if (char0.health/char0.maxHealth < char1.health/char1.maxHealth) {
 			SetWin(char1);
