@@ -48,9 +48,9 @@ public static class Program
 
         Debug.Log("ConfigManager: " + ConfigManager.CONFIG_CHARACTERS.Count + " heroes, " + ConfigManager.CONFIG_ACHIEVEMENTS.Count
             + " achievements, " + ConfigManager.CONFIG_SmallSkillData.Count + " small skills loaded; save game "
-            + (PlayerPrefs.HasKey("GameSave") ? "kept" : "missing"));
-        Debug.Log("GPSManager: active " + gps.IsActive + ", signed in " + Social.localUser.authenticated);
+            + (PlayerPrefs.HasKey("GameSave") ? "saved" : "missing"));
         Host.Run(seconds);
+        Debug.Log("GPSManager: active " + gps.IsActive + ", signed in " + Social.localUser.authenticated);
         Debug.Log("Player stopped after " + seconds + " s");
         return 0;
     }
