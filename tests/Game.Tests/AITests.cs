@@ -5,25 +5,12 @@ using Xunit;
 
 public class AITests
 {
-    // The heroes' animator controller returns to its idle state once a dash, heavy attack or knockdown is over;
-    // the heavy attack's box belongs to its hero, as the hero prefab holds it.
-    static void Idle(BaseCharacter bc)
-    {
-        bc.abHeavyAttack.owner = bc;
-        string clip = bc.currentClipName;
-        if (!clip.In(BaseCharacter.idleClipNames) && !clip.In(BaseCharacter.lightHitClipNames) && !bc.isDashing && !bc.isUsingHeavyAttack && !bc.isKnockdown)
-        {
-            bc.animator.Play(bc.isFlying ? "IdleFly" : "IdleStay");
-        }
-    }
-
     // Steps frames (at most seconds of game time) until done says so.
     static bool Fight(GameManager gm, float seconds, Func<bool> done)
     {
         for (int i = 0; i < seconds * 60; i++)
         {
-            Idle(gm.char0);
-            Idle(gm.char1);
+            Duel.Idle();
             if (done())
             {
                 return true;
@@ -37,14 +24,8 @@ public class AITests
     {
         GameManager gm = Duel.Build(player, boss, "Map1", story: false, stageLevel: stageLevel);
         GameManager.gameTime = gameTime;
-        foreach (string id in new[] { "Ki Blast", "Mini Kame", "Energy Bomb" })
-        {
-            // A fired skill flies until it hits or leaves the map, as the skill prefabs are set.
-            Resources.Load<GameObject>("Prefabs/Effects/" + id).GetComponent<SkillProjectile>().attackLifeTime = 2;
-        }
         Duel.WarmUp();
-        Idle(gm.char0);
-        Idle(gm.char1);
+        Duel.Idle();
         Host.Step();
         return gm;
     }
@@ -157,7 +138,6 @@ public class AITests
     {
         GameManager gm = Start("Goku", "Goku", 0, 15);
         GameManager.gameEndDelay = 1;
-        gm.aiDebugger.sFocusTime.gameObject.AddComponent<RectTransform>(); // a UI slider in the scene
         gm.aiDebugger.gameObject.SetActive(true);
         var heroActions = new List<string>();
         gm.aiCtrl2.onAction = heroActions.Add;

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -12,22 +10,12 @@ public class BootTests
         PlayerPrefs.DeleteAll();
         bool menuLoaded = false;
         Host.SetScene(1, () => menuLoaded = true);
-        var log = new StringWriter();
-        TextWriter stdout = Console.Out;
-        Console.SetOut(log);
-        try
-        {
-            Program.Main(new[] { "--seconds", "1" });
-        }
-        finally
-        {
-            Console.SetOut(stdout);
-        }
+        string log = Wiring.Log(() => Program.Main(new[] { "--seconds", "1" }));
 
         Assert.True(menuLoaded);
         Assert.True(PlayerPrefs.HasKey("GameSave"));
         Assert.Equal(5, ConfigManager.CONFIG_CHARACTERS.Count);
-        Assert.Contains("billingSupportedEvent", log.ToString());
+        Assert.Contains("billingSupportedEvent", log);
         Assert.True(Social.localUser.authenticated);
         Assert.True(GPSManager.Instance.IsAuthenticate);
     }

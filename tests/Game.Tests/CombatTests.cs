@@ -17,27 +17,7 @@ public class CombatTests
         b = gm.char1;
         a.critRate = b.critRate = 0;
         a.genManaPerSec = b.genManaPerSec = a.genHPPerSec = b.genHPPerSec = a.genUltiPerSec = 0;
-        Run(0.1f);
-    }
-
-    // What the heroes' animator controller does by itself: a dash, heavy attack or knockdown that is over returns to idle.
-    static void Settle(BaseCharacter bc)
-    {
-        string clip = bc.currentClipName;
-        if (clip == "" || (!bc.isDashing && (clip.StartsWith("Dash") || clip == "AttackHeavy")) || (clip == "KnockdownFly" && !bc.isKnockdown))
-        {
-            bc.animator.Play(bc.isFlying ? "IdleFly" : "IdleStay");
-        }
-    }
-
-    void Run(float seconds)
-    {
-        for (int i = Mathf.RoundToInt(seconds * 60); i > 0; i--)
-        {
-            Settle(a);
-            Settle(b);
-            Host.Step();
-        }
+        Duel.Run(0.1f);
     }
 
     static void Place(BaseCharacter bc, float x)
@@ -51,26 +31,26 @@ public class CombatTests
         Fight();
         Assert.True(a.transform.localScale.x < 0); // faces the boss on its right
         a.DashTo(new Vector3(-20, GameManager.height0, 0));
-        Run(1f);
+        Duel.Run(1f);
         Assert.Equal(-2.5f - ConfigManager.maxDashRange, a.transform.position.x, 3);
 
         Place(b, 5);
         Place(a, -4);
         a.DashTo(new Vector3(-20, GameManager.height0, 0));
-        Run(1f);
+        Duel.Run(1f);
         Assert.Equal(5 - GameManager.maxCharDistance, a.transform.position.x, 3);
 
         Place(b, 12);
         Place(a, 13.5f);
-        Run(0.1f);
+        Duel.Run(0.1f);
         Assert.True(a.transform.localScale.x > 0); // now faces left
         a.DashTo(new Vector3(20, GameManager.height0, 0));
-        Run(1f);
+        Duel.Run(1f);
         Assert.Equal(GameManager.mapWidth / 2, a.transform.position.x, 3);
 
         Place(a, 11.2f);
         a.DashTo(new Vector3(20, GameManager.height0, 0));
-        Run(0.5f);
+        Duel.Run(0.5f);
         Assert.Equal(11.2f, a.transform.position.x, 3);
         Assert.False(a.isDashing);
     }
@@ -81,18 +61,18 @@ public class CombatTests
         Fight();
         a.ToZone2(a.transform.position.x);
         Assert.True(a.isFlying && a.isChangingHeight);
-        Run(0.6f);
+        Duel.Run(0.6f);
         Assert.Equal(2, a.heightLevel);
         Assert.Equal(GameManager.height2, a.transform.position.y, 3);
         float mana = a.mana;
-        Run(1f);
+        Duel.Run(1f);
         Assert.Equal(mana - a.flyManaPerSec, a.mana, 1);
 
         a.ToZone1(a.transform.position.x);
-        Run(0.6f);
+        Duel.Run(0.6f);
         Assert.Equal(1, a.heightLevel);
         a.mana = 0.05f;
-        Run(0.6f);
+        Duel.Run(0.6f);
         Assert.Equal(0, a.heightLevel);
         Assert.False(a.isFlying);
         Assert.Equal(GameManager.height0, a.transform.position.y, 3);
@@ -111,7 +91,7 @@ public class CombatTests
     {
         a.Attack();
         a.bce.OnAttack(frame);
-        Run(0.15f);
+        Duel.Run(0.15f);
     }
 
     bool Shown(string effect)
@@ -126,7 +106,7 @@ public class CombatTests
         Fight();
         Place(b, a.transform.position.x + 0.9f);
         b.animator.Play("Attack");
-        Run(0.05f);
+        Duel.Run(0.05f);
         a.mana = 50;
         float hp = b.health;
         int attacks = 0;
@@ -143,14 +123,14 @@ public class CombatTests
 
         a.critRate = 1;
         hp = b.health;
-        Run(0.3f);
+        Duel.Run(0.3f);
         Swing(1);
         Assert.Equal(hp - dmg * a.critMult, b.health, 2);
         Assert.True(Shown("CritEffect"));
         Assert.Equal(2, gm.comboHitCount);
 
         b.animator.Play("IdleStay"); // standing still blocks: no crit, part of the damage taken from mana
-        Run(0.3f);
+        Duel.Run(0.3f);
         hp = b.health;
         float mp = b.mana;
         Swing(2);
@@ -159,16 +139,16 @@ public class CombatTests
         Assert.True(b.effectMiniShield.isPlaying);
         b.mana = 2;
         hp = b.health;
-        Run(0.3f);
+        Duel.Run(0.3f);
         Swing(0);
         Assert.Equal(hp - dmg + 2, b.health, 2);
         Assert.Equal(0, b.mana);
 
-        Run(0.3f);
+        Duel.Run(0.3f);
         b.TeleportTo(new Vector2(b.transform.position.x, GameManager.height1)); // another height: the swing misses
         hp = b.health;
         Swing(0);
-        Run(0.1f);
+        Duel.Run(0.1f);
         Assert.Equal(hp, b.health);
         Assert.True(Shown("MissEffect"));
     }
@@ -178,23 +158,20 @@ public class CombatTests
     {
         Fight();
         AttackBox heavy = a.abHeavyAttack;
-        heavy.owner = a; // as the scene links it
-        heavy.hitType = AttackBox.HitType.Heavy;
-        heavy.GetComponent<BoxCollider2D>().size = new Vector2(4, 2);
         Place(a, 1);
-        Run(0.05f);
+        Duel.Run(0.05f);
         a.UseHeavyAttack(); // too close
         Assert.False(a.isUsingHeavyAttack);
 
         Place(a, -2.5f);
         b.animator.Play("Attack");
-        Run(0.05f);
+        Duel.Run(0.05f);
         int attacks = 0;
         a.onTriggerAttack = () => attacks++;
         float hp = b.health;
         a.UseHeavyAttack();
         Assert.True(a.isUsingHeavyAttack);
-        Run(0.5f);
+        Duel.Run(0.5f);
         Assert.Equal(hp - heavy.damage * (1 - b.bonusArmor), b.health, 2);
         Assert.Equal(3 * a.baseDamage, heavy.damage);
         Assert.False(a.isUsingHeavyAttack);
@@ -202,7 +179,7 @@ public class CombatTests
         Assert.Equal(1, attacks); // the queued swing once there
 
         Place(a, -2.5f);
-        Run(0.5f);
+        Duel.Run(0.5f);
         a.UseHeavyAttack(); // cooling down
         Assert.False(a.isUsingHeavyAttack);
         Assert.True(a.hud.imgDashCD1.fillAmount > 0);
@@ -214,7 +191,7 @@ public class CombatTests
         a.targetFirePos = b.transform.position;
         a.StartChargingMedium();
         a.animator.Play(clip);
-        Run(seconds);
+        Duel.Run(seconds);
     }
 
     [Fact]
@@ -242,7 +219,7 @@ public class CombatTests
 
         float hp = b.health;
         a.ReleaseMedium();
-        Run(0.4f);
+        Duel.Run(0.4f);
         Assert.Equal(hp - kame.damage * kame.maxMult * (1 - b.bonusResist), b.health, 2);
         Assert.True(b.isKnockdownFlying);
         b.bce.OnKnockdownStart();
@@ -252,14 +229,14 @@ public class CombatTests
         a.StartChargingMedium(); // cooling down
         Assert.Equal(mana, a.mana);
 
-        Run(0.4f); // flown off and fallen
+        Duel.Run(0.4f); // flown off and fallen
         Assert.True(b.isKnockdown && !b.isKnockdownFlying);
         Assert.True(b.transform.position.x > 3);
         Assert.Equal(GameManager.height0, b.transform.position.y);
         Assert.Equal(0, b.heightLevel);
         bool recovered = false;
         b.onKnockdownRecover = () => recovered = true;
-        Run(1.2f);
+        Duel.Run(1.2f);
         Assert.True(recovered);
         Assert.False(b.isKnockdown);
         Assert.Equal(b.hitBoxStand.size, b.hitBox.size);
@@ -269,10 +246,6 @@ public class CombatTests
     public void KiBlastFliesIntoTheBlockAndTheBombFallsOnItsTarget()
     {
         Fight();
-        foreach (string id in new[] { "Ki Blast", "Energy Bomb" })
-        {
-            Resources.Load<GameObject>("Prefabs/Effects/" + id).GetComponent<AttackBox>().attackLifeTime = 5; // the prefabs' flight time
-        }
         a.mana = 5;
         a.StartChargingMedium(); // not enough mana
         Assert.Equal(-1, a.currentMediumChargeTime);
@@ -282,29 +255,29 @@ public class CombatTests
         Charge("KiBlast_charge", 0.1f);
         float hp = b.health, mp = b.mana;
         a.ReleaseMedium();
-        Run(0.1f);
+        Duel.Run(0.1f);
         SkillProjectile shot = gm.projectiles.Find(p => p.owner == a);
         float x = shot.transform.position.x;
-        Run(0.1f);
+        Duel.Run(0.1f);
         Assert.True(shot.transform.position.x > x);
-        Run(0.4f);
+        Duel.Run(0.4f);
         float dmg = a.skillDataSmall.damage * a.skillPowerMult * (1 - b.bonusResist);
         Assert.Equal(hp - dmg * (1 - b.shieldHealthToMana), b.health, 2);
         Assert.Equal(mp - dmg * b.shieldHealthToMana, b.mana, 2);
 
         a.bce.OnFinish1Throw();
         a.animator.Play("IdleStay");
-        Run(0.1f);
+        Duel.Run(0.1f);
         a.SelectedSkillSlot = 2;
         Assert.Same(a.hardPoint_bomb, a.currentHardPoint);
         Charge("SpiritBomb_charge", 2.5f);
         Assert.Equal(b.transform.position.x, a.bombTarget.x, 1);
         hp = b.health;
         a.ReleaseMedium();
-        Run(1f);
+        Duel.Run(1f);
         SkillProjectile bomb = gm.projectiles.Find(p => p is SkillBomb);
         Assert.True(bomb.transform.position.y > GameManager.height2);
-        Run(2f);
+        Duel.Run(2f);
         Assert.Equal(hp - a.skillDataSmall.damage * 3 * (1 - b.bonusResist), b.health, 2);
         Assert.True(b.isKnockdown);
     }
@@ -320,7 +293,7 @@ public class CombatTests
         a.health = 500;
         a.UseSkillFocus();
         a.animator.Play("PowerUp_channel");
-        Run(1f);
+        Duel.Run(1f);
         Assert.True(a.isUsingFocus);
         Assert.Equal(10 + a.focusManaPerSec, a.mana, 0);
         Assert.Equal(500 + 2 * a.focusHealthRegenMult, a.health, 0);
@@ -328,21 +301,20 @@ public class CombatTests
 
         Place(b, a.transform.position.x + 0.9f);
         b.bce.OnAttack(0);
-        Run(0.15f);
+        Duel.Run(0.15f);
         Assert.False(a.isUsingFocus);
         Assert.True(a.isStunned);
         a.UseSkillFocus(); // stunned
         Assert.False(a.isUsingFocus);
 
-        Run(0.3f);
+        Duel.Run(0.3f);
         a.mana = 20;
         a.UseSkillSonicBlast(); // not enough mana
         Assert.Equal(0, a.totalShieldActivations);
         a.mana = 50;
         float hp = b.health;
-        Resources.Load<GameObject>("Prefabs/Effects/Sonic Blast").GetComponentInChildren<AttackBox>(true).isMelee = false; // a blast, not a blow
         a.UseSkillSonicBlast();
-        Run(0.2f);
+        Duel.Run(0.2f);
         Assert.Equal(50 - a.sonicBlastData.mana, a.mana, 3);
         Assert.True(b.health < hp);
         Assert.True(a.hud.imgShieldCD1.fillAmount > 0);
@@ -363,7 +335,7 @@ public class CombatTests
         b.health = 10;
         Place(b, a.transform.position.x + 0.9f);
         b.animator.Play("Attack");
-        Run(0.05f);
+        Duel.Run(0.05f);
         Swing(0);
         Assert.True(b.isDead);
         Assert.Equal(1, gm.char0Score);

@@ -1,33 +1,23 @@
 using System.Collections;
-using System.Collections.Generic;
 using LitJson;
 using UnityEngine;
 using Xunit;
 
 public class ConfigTests
 {
-    // The boot objects as the first scene holds them: the Play Games manager (its three boards) and the config manager.
-    internal static void Boot()
-    {
-        var gps = Wiring.Make<GPSManager>();
-        gps.LeaderBoards = new List<string> { "config.story", "config.power", "config.worth" };
-        gps.gameObject.SetActive(true);
-        Wiring.Make<ConfigManager>().gameObject.SetActive(true);
-    }
-
     [Fact]
     public void SaveKeepsGoldAndEmblemsAcrossBoots()
     {
         Host.Reset();
         PlayerPrefs.DeleteAll();
-        Boot();
+        Wiring.Boot();
         Assert.True(PlayerPrefs.HasKey("GameSave"));
         ConfigManager.AddEmblem("Wolf");
         ConfigManager.AddEmblem("Wolf");
         ConfigManager.AddGold(250);
 
         Host.Reset();
-        Boot();
+        Wiring.Boot();
 
         Assert.Equal(750, ConfigManager.DATA_GAMESAVE["gold"].ToInt());
         Assert.Equal(2, ConfigManager.DATA_GAMESAVE["equipped"]["emblems"]["Wolf"].ToInt());
@@ -46,7 +36,7 @@ public class ConfigTests
         old["upgrades"]["Health"] = 3;
         PlayerPrefs.SetString("GameSave", old.ToJson());
 
-        Boot();
+        Wiring.Boot();
 
         JsonData save = ConfigManager.DATA_GAMESAVE;
         Assert.Equal(42, save["gold"].ToInt());
@@ -60,7 +50,7 @@ public class ConfigTests
     {
         Host.Reset();
         PlayerPrefs.DeleteAll();
-        Boot();
+        Wiring.Boot();
         JsonData save = ConfigManager.DATA_GAMESAVE;
 
         Assert.Equal(30f, ConfigManager.GetUpgradeAmount("Health", 5));

@@ -1,75 +1,34 @@
-using HedgehogTeam.EasyTouch;
 using LitJson;
 using UnityEngine;
 using Xunit;
 
 public class ControlTests
 {
-    // A versus match up to FIGHT with the boss's AI off and the scene's EasyTouch picking the Clickable layer.
+    // A versus match up to FIGHT with the boss's AI off.
     static GameManager Match(bool start = true)
     {
         GameManager gm = Duel.Build("Goku", "Hulk", "Map1", false, 0);
-        var touch = Wiring.Make<EasyTouch>();
-        touch.pickableLayers2D = 1 << LayerMask.NameToLayer("Clickable");
-        touch.gameObject.SetActive(true);
         if (start)
         {
             Duel.WarmUp();
             gm.OnAuto2Clicked(false);
-            Run(0.1f);
+            Duel.Run(0.1f);
         }
         return gm;
     }
 
-    // Frames, with the hero's animator controller going back to idle once a move is over.
-    static void Run(float seconds)
-    {
-        for (int i = 0; i < seconds * 60; i++)
-        {
-            BaseCharacter bc = GameManager.instance.char0;
-            if (bc != null && !bc.currentClipName.In(BaseCharacter.idleClipNames) && !bc.isDashing && !bc.isUsingHeavyAttack
-                && !bc.isUsingFocus && bc.currentMediumChargeTime <= 0)
-            {
-                bc.animator.Play(bc.isFlying ? "IdleFly" : "IdleStay");
-            }
-            Host.Step();
-        }
-    }
-
-    // A finger down on the world point for hold seconds, moved by drag (screen pixels), then lifted.
     static void Touch(Vector3 world, float hold = 0.05f, float drag = 0f)
     {
-        Vector3 screen = Camera.main.WorldToScreenPoint(world);
-        Host.SetMouse(screen, true);
-        Run(hold);
-        Host.SetMouse(screen + Vector3.right * drag, true);
-        Run(0.05f);
-        Host.SetMouse(screen + Vector3.right * drag, false);
+        Duel.Touch(world, hold, drag);
         Host.Step();
-    }
-
-    // The pads' five highlights each (the scene's images with their tweens).
-    static void Pads(CharController ctrl)
-    {
-        foreach (AnalogControl pad in new[] { ctrl.actrlLeft, ctrl.actrlRight })
-        {
-            pad.imgHighlights = new UnityEngine.UI.Image[5];
-            pad.twnAlpha_Highlights = new TweenAlpha[5];
-            for (int i = 0; i < 5; i++)
-            {
-                pad.imgHighlights[i] = Wiring.Make<UnityEngine.UI.Image>("Highlight" + i, pad.transform);
-                pad.twnAlpha_Highlights[i] = pad.imgHighlights[i].gameObject.AddComponent<TweenAlpha>();
-                pad.twnAlpha_Highlights[i].enabled = false;
-            }
-        }
     }
 
     static void Press(AnalogControl pad, int button)
     {
         pad.OnButtonDown(button);
-        Run(0.05f);
+        Duel.Run(0.05f);
         pad.OnButtonUp(button);
-        Run(0.02f);
+        Duel.Run(0.02f);
     }
 
     [Fact]
@@ -78,19 +37,19 @@ public class ControlTests
         GameManager gm = Match();
         BaseCharacter hero = gm.char0, boss = gm.char1;
         Touch(hero.transform.position + Vector3.right * 2);
-        Run(1f);
+        Duel.Run(1f);
         bool attacked = false;
         hero.onTriggerAttack += () => attacked = true;
         Touch(boss.transform.position); // in reach: dash in to attack
         Assert.True(attacked);
-        Run(1f);
+        Duel.Run(1f);
 
         float x = hero.transform.position.x;
         Touch(hero.transform.position + Vector3.left * 2); // a dash goes as far as maxDashRange
-        Run(1f);
+        Duel.Run(1f);
         Assert.Equal(x - ConfigManager.maxDashRange, hero.transform.position.x, 3);
         Touch(new Vector3(hero.transform.position.x, GameManager.height2));
-        Run(1f);
+        Duel.Run(1f);
         Assert.Equal(2, hero.heightLevel);
         Assert.Equal(GameManager.height2, hero.transform.position.y, 3);
     }
@@ -102,10 +61,10 @@ public class ControlTests
         BaseCharacter hero = gm.char0;
         Vector3 screen = Camera.main.WorldToScreenPoint(hero.transform.position);
         Host.SetMouse(screen, true);
-        Run(0.3f);
+        Duel.Run(0.3f);
         Assert.True(hero.isUsingFocus);
         Host.SetMouse(screen, false);
-        Run(0.1f);
+        Duel.Run(0.1f);
         Assert.False(hero.isUsingFocus);
 
         float mana = hero.mana;
@@ -114,7 +73,7 @@ public class ControlTests
         Touch(hero.transform.position, 0.02f);
         Assert.True(hero.CheckSkillCoolingDown(hero.sonicId));
         Assert.True(hero.mana < mana - hero.sonicBlastData.mana + 1);
-        Run(0.5f);
+        Duel.Run(0.5f);
 
         Touch(hero.transform.position, 0.05f, -300f); // away from the enemy
         Touch(hero.transform.position, 0.05f, 100f); // short of minSwipe
@@ -130,11 +89,11 @@ public class ControlTests
         BaseCharacter hero = gm.char0, boss = gm.char1;
         Vector3 screen = Camera.main.WorldToScreenPoint(boss.transform.position);
         Host.SetMouse(screen, true);
-        Run(1f);
+        Duel.Run(1f);
         Assert.True(hero.currentMediumChargeTime > 0.5f);
         Assert.Equal(hero.transform.position, new Vector3(-GameManager.startCharDistance / 2, GameManager.height0, 0));
         Host.SetMouse(screen, false);
-        Run(0.05f);
+        Duel.Run(0.05f);
         Assert.Equal(-1, hero.currentMediumChargeTime);
         Assert.Contains(Object.FindObjectsOfType<SkillProjectile>(), p => p.owner == hero && p.gameObject.activeInHierarchy);
     }
@@ -145,38 +104,37 @@ public class ControlTests
         GameManager gm = Match();
         CharController ctrl = gm.charCtrl;
         BaseCharacter hero = gm.char0;
-        Pads(ctrl);
         IngameGUIManager.instance.OnSwitchCtrl();
         Assert.True(ctrl.analogContainer.activeSelf && !ctrl.tapContainer.activeSelf);
         Assert.Equal("CONTROL: ANALOG", IngameGUIManager.instance.txtBtnAnalog.text);
         Assert.True(JsonMapper.ToObject(PlayerPrefs.GetString("GameSave"))["settings"]["isAnalog"].ToBool());
         Touch(hero.transform.position + Vector3.left * 2); // taps do nothing in analog mode
-        Run(0.5f);
+        Duel.Run(0.5f);
         Assert.Equal(-GameManager.startCharDistance / 2, hero.transform.position.x);
 
         Press(ctrl.actrlLeft, 3);
-        Run(1f);
+        Duel.Run(1f);
         Assert.Equal(-GameManager.startCharDistance / 2 - ConfigManager.maxDashRange, hero.transform.position.x, 3);
         Press(ctrl.actrlLeft, 4);
-        Run(1f);
+        Duel.Run(1f);
         Assert.Equal(1, hero.heightLevel);
 
         ctrl.actrlLeft.OnButtonDown(0);
-        Run(0.1f);
+        Duel.Run(0.1f);
         Assert.True(hero.isUsingFocus);
         ctrl.actrlLeft.OnButtonUp(0);
         Assert.False(hero.isUsingFocus);
         Press(ctrl.actrlLeft, 0); // a second press soon after is the sonic blast
         Assert.True(hero.CheckSkillCoolingDown(hero.sonicId));
-        Run(0.5f);
+        Duel.Run(0.5f);
 
         ctrl.actrlRight.OnButtonDown(3); // held out of reach: the first skill charges at the enemy
-        Run(0.3f);
+        Duel.Run(0.3f);
         Assert.True(hero.currentMediumChargeTime > 0);
         ctrl.actrlRight.OnButtonUp(3);
-        Run(0.05f);
+        Duel.Run(0.05f);
         Assert.Contains(Object.FindObjectsOfType<SkillProjectile>(), p => p.owner == hero && p.gameObject.activeInHierarchy);
-        Run(0.5f);
+        Duel.Run(0.5f);
         Press(ctrl.actrlRight, 2);
         Assert.True(hero.isUsingHeavyAttack);
 
@@ -192,7 +150,6 @@ public class ControlTests
         Host.Run(2f); // the warm-up: heroes in place, the game not started
         BaseCharacter hero = gm.char0;
         CharController ctrl = gm.charCtrl;
-        Pads(ctrl);
         Host.SetKey(KeyCode.Escape, true);
         Host.Step();
         Host.SetKey(KeyCode.Escape, false);
@@ -204,10 +161,10 @@ public class ControlTests
 
         Duel.WarmUp();
         gm.OnAuto2Clicked(false);
-        Run(0.1f);
+        Duel.Run(0.1f);
         Vector3 screen = Camera.main.WorldToScreenPoint(hero.transform.position);
         Host.SetMouse(screen, true);
-        Run(0.3f);
+        Duel.Run(0.3f);
         Assert.True(hero.isUsingFocus);
         ctrl.isBlocked = true; // as a tutorial's dialog does
         Host.SetMouse(screen, false);
@@ -243,11 +200,8 @@ public class ControlTests
         gm = Duel.Build("Goku", "Hulk", "Map1", true, 0, tutorial: true);
         ConfigManager.DATA_GAMESAVE["tutorial"]["Level1"]["isDone"] = true;
         ConfigManager.DATA_GAMESAVE["tutorial"]["Level2"]["isDone"] = true;
-        gm.tutMan.focusBox.gameObject.AddComponent<RectTransform>();
-        gm.tutMan.hand.twnAlpha_text.gameObject.AddComponent<UnityEngine.UI.Text>();
-        gm.tutMan.hand.twnColor_target.gameObject.AddComponent<UnityEngine.UI.Image>();
         Duel.WarmUp();
-        Run(0.1f);
+        Duel.Run(0.1f);
         gm.dialogBox.OnClickContinue();
         Assert.Equal(TutorialAction.SelectSkill2, gm.tutMan.listeningTutAction);
         gm.OnClickSkillSlot1();

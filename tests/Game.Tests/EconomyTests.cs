@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using LitJson;
 using OnePF;
 using Rooster;
@@ -10,7 +9,7 @@ using Xunit;
 
 public class EconomyTests
 {
-    // The menu with the list rows' prefabs and the boot scene's Play Games and billing managers.
+    // The menu with the list rows' prefabs and the boot scene's billing manager.
     // more runs before the scene starts (e.g. gives back the preferences a former run kept).
     static GUIManager Boot(Action more = null)
     {
@@ -20,11 +19,6 @@ public class EconomyTests
             {
                 more();
             }
-            GPSManager gps = Wiring.Make<GPSManager>();
-            gps.IsActive = true;
-            gps.IsAuthenticate = true;
-            gps.LeaderBoards = new List<string> { "story", "power", "worth" };
-            gps.gameObject.SetActive(true);
             Wiring.Make<InAppManager>().gameObject.SetActive(true);
             g.formStats.list.itemPrefab = Item<ListItemUpgrade>();
             g.formEquip.list.itemPrefab = Item<ListItemEquip>();
@@ -80,22 +74,6 @@ public class EconomyTests
         get { return JsonMapper.ToObject(PlayerPrefs.GetString("GameSave")); }
     }
 
-    static string Log(Action action)
-    {
-        var log = new StringWriter();
-        TextWriter stdout = Console.Out;
-        Console.SetOut(log);
-        try
-        {
-            action();
-        }
-        finally
-        {
-            Console.SetOut(stdout);
-        }
-        return log.ToString();
-    }
-
     [Fact]
     public void UpgradeBuysOneLevelForHalfTheConfigPriceAndRefusesWithoutTheGold()
     {
@@ -110,11 +88,11 @@ public class EconomyTests
         health.OnClick();
         Assert.True(gui.popUpUpgrade.isOpened);
         Assert.True(gui.popUpUpgrade.btnYes.gameObject.activeSelf);
-        string log = Log(gui.popUpUpgrade.OnClickYes);
+        string log = Wiring.Log(gui.popUpUpgrade.OnClickYes);
         Assert.Equal(1, Saved["upgrades"]["Health"].ToInt());
         Assert.Equal(300, Saved["gold"].ToInt());
         Assert.Equal("105", gui.txtPowerRating[0].text);
-        Assert.Contains("PUT SCORE: 105; board: power", log);
+        Assert.Contains("PUT SCORE: 105; board: leaderboard_power_rating", log);
         Assert.Contains("UNLOCK ACHIEVEMENT achievementUpgraded", log);
         Assert.Equal("+5%", ((ListItemUpgrade)gui.formStats.list.items[0]).txtTotal.text);
 
@@ -139,7 +117,7 @@ public class EconomyTests
         gui.formStats.Open();
         var health = (ListItemUpgrade)gui.formStats.list.items[0];
         health.OnClick();
-        string log = Log(gui.popUpUpgrade.OnClickYes);
+        string log = Wiring.Log(gui.popUpUpgrade.OnClickYes);
         Assert.Equal(5, Saved["upgrades"]["Health"].ToInt());
         Assert.Equal(500, Saved["gold"].ToInt());
         Assert.Contains("UNLOCK ACHIEVEMENT achievementMaxedOut", log);
@@ -174,7 +152,7 @@ public class EconomyTests
         Assert.Equal(500, Gold);
 
         Gold = 1500;
-        string log = Log(gui.popUpEquip.OnClickYes);
+        string log = Wiring.Log(gui.popUpEquip.OnClickYes);
         JsonData saved = Saved;
         Assert.Equal(1, saved["equipped"]["emblems"]["Bear"].ToInt());
         Assert.Equal("Bear", saved["equipped"]["emblem"].ToString());

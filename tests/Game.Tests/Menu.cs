@@ -4,8 +4,8 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
-// The menu scene's objects (scene 1) wired as its scene file holds them: ConfigManager, AudioManager,
-// InputManager and GUIManager with its forms and pop-ups (each form a blank, wired child, closed).
+// The menu scene's objects (scene 1) wired as its scene file holds them, over what scene 0 leaves alive (Wiring.Boot):
+// AudioManager and GUIManager with its forms and pop-ups (each form a blank, wired child, closed).
 public static class Menu
 {
     // Holder of the prefabs given to the host (inactive); put more prefabs under it, run UI() on them.
@@ -18,15 +18,12 @@ public static class Menu
     {
         Host.Reset();
         PlayerPrefs.DeleteAll();
-        ConfigManager config = Wiring.Make<ConfigManager>();
-        config.heroColors = new Color[] { Color.white, Color.white, Color.white, Color.white, Color.white };
-        config.gameObject.SetActive(true);
+        Wiring.Boot();
         ConfigManager.DATA_GAMESAVE["character"] = hero ?? "";
         GUIManager.isReturningFromIngame = false;
 
         AudioManager audio = Wiring.Wire(Wiring.Make<AudioManager>());
         audio.acPrio = new AudioClip[] { new AudioClip(), new AudioClip(), new AudioClip(), new AudioClip(), new AudioClip() };
-        Wiring.Make<InputManager>().gameObject.SetActive(true);
         audio.gameObject.SetActive(true);
 
         GUIManager gui = Wiring.Make<GUIManager>();

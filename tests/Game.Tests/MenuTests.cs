@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -14,21 +12,6 @@ public class MenuTests
         Host.Step();
     }
 
-    static string Log(Action action)
-    {
-        var log = new StringWriter();
-        TextWriter stdout = Console.Out;
-        Console.SetOut(log);
-        try
-        {
-            action();
-        }
-        finally
-        {
-            Console.SetOut(stdout);
-        }
-        return log.ToString();
-    }
 
     [Fact]
     public void GateOpensOnTheSaveAndFormsStackWithZoomAndBack()
@@ -71,10 +54,10 @@ public class MenuTests
         Escape();
         Assert.True(gui.popUpMisc.isOpened);
         Assert.Equal("EXIT GAME", gui.popUpMisc.txtTitle.text);
-        Assert.DoesNotContain("Application.Quit", Log(gui.popUpMisc.OnClickNo));
+        Assert.DoesNotContain("Application.Quit", Wiring.Log(gui.popUpMisc.OnClickNo));
         Assert.False(gui.popUpMisc.isOpened);
         Escape();
-        Assert.Contains("Application.Quit", Log(gui.popUpMisc.OnClickYes));
+        Assert.Contains("Application.Quit", Wiring.Log(gui.popUpMisc.OnClickYes));
     }
 
     [Fact]
@@ -99,7 +82,7 @@ public class MenuTests
 
         gui.OnClickStart();
         gui.OnClickStart();
-        string log = Log(gui.popUpMisc.OnClickYes);
+        string log = Wiring.Log(gui.popUpMisc.OnClickYes);
         Assert.Contains("ANALYTICS EVENT NewStory: char: Hulk", log);
         Assert.Empty(gui.formStack);
         Assert.Equal(15, ConfigManager.currentHeroIds.Length);

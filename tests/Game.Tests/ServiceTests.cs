@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Text.RegularExpressions;
 using GooglePlayGames;
 using OnePF;
@@ -10,23 +8,6 @@ using Xunit;
 
 public class ServiceTests
 {
-    // Runs the action with standard output (where the log and the log-only services write) captured.
-    static string Log(Action action)
-    {
-        var log = new StringWriter();
-        TextWriter stdout = Console.Out;
-        Console.SetOut(log);
-        try
-        {
-            action();
-        }
-        finally
-        {
-            Console.SetOut(stdout);
-        }
-        return log.ToString();
-    }
-
     static void Clean()
     {
         Host.Reset();
@@ -52,7 +33,7 @@ public class ServiceTests
         string log;
         try
         {
-            log = Log(() => shop.PurchaseProduct("gold_pack_1", r => result = r));
+            log = Wiring.Log(() => shop.PurchaseProduct("gold_pack_1", r => result = r));
         }
         finally
         {
@@ -71,7 +52,7 @@ public class ServiceTests
         ads.gameObject.SetActive(true);
         Host.Step();
 
-        string log = Log(() =>
+        string log = Wiring.Log(() =>
         {
             ads.RequestInterstitial();
             ads.ShowInterstitial();
@@ -80,11 +61,11 @@ public class ServiceTests
         Assert.DoesNotContain("AdmobInterOpen", log);
 
         ads.admobConfig.interShow = true;
-        log = Log(ads.ShowInterstitial);
+        log = Wiring.Log(ads.ShowInterstitial);
         Assert.Contains("ANALYTICS EVENT AdmobInterOpen", log);
         Assert.Contains("ANALYTICS EVENT AdmobInterClosed", log);
 
-        log = Log(ads.ShowInterstitial);
+        log = Wiring.Log(ads.ShowInterstitial);
         Assert.Contains("Interstitial is not ready yet.", log);
     }
 
@@ -92,14 +73,9 @@ public class ServiceTests
     public void PlayGamesSignsInReportsAndSyncsAchievements()
     {
         Clean();
-        var gps = Wiring.Make<GPSManager>();
-        gps.IsActive = true;
-        gps.IsAuthenticate = true;
-        gps.LeaderBoards = new List<string> { "service.story", "service.power", "service.worth" };
-        gps.gameObject.SetActive(true);
-        var configs = Wiring.Make<ConfigManager>();
-        configs.gameObject.SetActive(true);
-        Host.Step();
+        Wiring.Boot();
+        GPSManager gps = GPSManager.Instance;
+        gps.LeaderBoards = new List<string> { "service.story", "service.power", "service.worth" }; // boards of its own: bests last between tests
         Assert.IsType<PlayGamesPlatform>(Social.Active);
         Assert.True(Social.localUser.authenticated);
 
@@ -109,7 +85,7 @@ public class ServiceTests
         gps.PutStoryScore();
         gps.PutPowerRating();
         ConfigManager.AddGold(40);
-        string log = Log(() =>
+        string log = Wiring.Log(() =>
         {
             foreach (string board in gps.LeaderBoards)
             {
@@ -121,7 +97,7 @@ public class ServiceTests
         Assert.Contains("service.worth (best 40)", log);
 
         bool? synced = null;
-        configs.BuildAchievements(ok => synced = ok);
+        ConfigManager.instance.BuildAchievements(ok => synced = ok);
         Assert.True(synced);
         Assert.True(ConfigManager.CONFIG_ACHIEVEMENTS["achievementWoooShiny"]["isUnlocked"].ToBool());
         Assert.False(ConfigManager.CONFIG_ACHIEVEMENTS["achievementGamer"]["isUnlocked"].ToBool());
@@ -136,7 +112,7 @@ public class ServiceTests
         fb.InitFacebook = true;
         fb.InitAdFlyer = false;
         fb.gameObject.SetActive(true);
-        string log = Log(() =>
+        string log = Wiring.Log(() =>
         {
             Host.Step();
             fb.InviteFriend();

@@ -12,8 +12,7 @@ public class StageTests
         Duel.WarmUp();
         gm.OnAuto2Clicked(false);
         gm.char0.critRate = 0;
-        gm.char0.animator.Play("IdleStay"); // as the heroes' animator controller starts
-        gm.char1.animator.Play("IdleStay");
+        Duel.Idle();
         Host.Run(0.5f);
     }
 

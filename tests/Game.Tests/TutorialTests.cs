@@ -1,4 +1,3 @@
-using HedgehogTeam.EasyTouch;
 using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
@@ -7,8 +6,6 @@ using Xunit;
 public class TutorialTests
 {
     // A new player's story match up to FIGHT, with the tutorials given as done already.
-    // What the scene holds beyond Duel.Build: the focus box's own RectTransform, the hand's "TAP" text and target
-    // image, and the scene's EasyTouch picking the Clickable layer.
     static GameManager Match(params string[] done)
     {
         GameManager gm = Duel.Build("Goku", "Hulk", "Map1", true, 0, tutorial: true);
@@ -16,46 +13,15 @@ public class TutorialTests
         {
             ConfigManager.DATA_GAMESAVE["tutorial"][id]["isDone"] = true;
         }
-        TutorialManager tm = gm.tutMan;
-        tm.focusBox.gameObject.AddComponent<RectTransform>();
-        tm.hand.twnAlpha_text.gameObject.AddComponent<Text>();
-        tm.hand.twnColor_target.gameObject.AddComponent<Image>();
-        var touch = Wiring.Make<EasyTouch>();
-        touch.pickableLayers2D = 1 << LayerMask.NameToLayer("Clickable");
-        touch.gameObject.SetActive(true);
         Duel.WarmUp();
-        Run(0.1f);
+        Duel.Run(0.1f);
         return gm;
     }
 
-    // Frames, with the heroes' animator controller going back to idle once a move is over.
-    static void Run(float seconds)
+    static void Touch(Vector3 world, float hold = 0.05f, float after = 1f)
     {
-        for (int i = 0; i < seconds * 60; i++)
-        {
-            foreach (BaseCharacter bc in new[] { GameManager.instance.char0, GameManager.instance.char1 })
-            {
-                string clip = bc.currentClipName;
-                if (!clip.In(BaseCharacter.idleClipNames) && !clip.In(BaseCharacter.lightHitClipNames) && !bc.isDashing
-                    && !bc.isUsingHeavyAttack && !bc.isKnockdown && !bc.isUsingFocus && bc.currentMediumChargeTime <= 0)
-                {
-                    bc.animator.Play(bc.isFlying ? "IdleFly" : "IdleStay");
-                }
-            }
-            Host.Step();
-        }
-    }
-
-    // A finger on the world point for hold seconds, moved by drag (screen pixels) before it lifts.
-    static void Touch(Vector3 world, float hold = 0.05f, float after = 1f, float drag = 0f)
-    {
-        Vector3 screen = Camera.main.WorldToScreenPoint(world);
-        Host.SetMouse(screen, true);
-        Run(hold);
-        Host.SetMouse(screen + Vector3.right * drag, true);
-        Run(0.05f);
-        Host.SetMouse(screen + Vector3.right * drag, false);
-        Run(after);
+        Duel.Touch(world, hold);
+        Duel.Run(after);
     }
 
     static string Hand(TutorialManager tm)
@@ -85,9 +51,9 @@ public class TutorialTests
     static void NextRound(GameManager gm)
     {
         gm.char1.health = 0;
-        Run(6f);
+        Duel.Run(6f);
         Duel.WarmUp();
-        Run(0.1f);
+        Duel.Run(0.1f);
     }
 
     [Fact]

@@ -35,7 +35,7 @@ public class TweenTests
     {
         Host.Reset();
         PlayerPrefs.DeleteAll();
-        ConfigTests.Boot();
+        Wiring.Boot();
         Text gold = Wiring.Make<Text>("txtGold");
         gold.gameObject.AddComponent<TweenNumber>().enabled = false;
         gold.text = "500";

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using UnityEngine;
 
@@ -59,6 +61,43 @@ public static class Wiring
             }
         }
         return component;
+    }
+
+    // What the boot scene (scene 0) leaves alive, activated as its load ends, then one frame: ConfigManager (configs and
+    // save loaded), InputManager, GoogleAnalyticManager, GPSManager signed in with its three boards, AdmobManager.
+    public static void Boot()
+    {
+        var config = Make<ConfigManager>();
+        config.heroColors = new[] { Color.white, Color.white, Color.white, Color.white, Color.white };
+        Component input = Make<InputManager>(), analytics = Make<GoogleAnalyticManager>();
+        var gps = Make<GPSManager>();
+        gps.IsActive = true;
+        gps.IsAuthenticate = true;
+        gps.LeaderBoards = new List<string> { "leaderboard_story_score", "leaderboard_power_rating", "leaderboard_net_worth" };
+        var admob = Make<AdmobManager>();
+        admob.admobConfig = new AdmobConfig { interShow = true, showType = 0, interNumberShow = 1 };
+        foreach (Component c in new Component[] { config, input, analytics, gps, admob })
+        {
+            c.gameObject.SetActive(true);
+        }
+        Host.Step();
+    }
+
+    // Runs the action with standard output (where the log and the log-only services write) captured; returns it.
+    public static string Log(Action action)
+    {
+        var log = new StringWriter();
+        TextWriter stdout = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(stdout);
+        }
+        return log.ToString();
     }
 
     static GameObject Child(Component owner, string name)
