@@ -47,6 +47,7 @@ public class AdmobManager : Singleton<AdmobManager> {
 
 
 		if (admobConfig.bannerShow) {
+			RequestBanner ();
 		}
 
 		if (admobConfig.showType == 1) {
@@ -59,9 +60,11 @@ public class AdmobManager : Singleton<AdmobManager> {
 	public void ShowBanner(){
 		if (admobConfig.bannerShow==false)
 			return;
+		bannerView.Show ();
 	}
 
 	public void HideBanner(){
+		bannerView.Hide ();
 	}
 
 

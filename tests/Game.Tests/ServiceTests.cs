@@ -44,15 +44,23 @@ public class ServiceTests
     }
 
     [Fact]
-    public void InterstitialIsShownOnlyWhenTheConfigAllows()
+    public void AdsShowOnlyWhatTheConfigAllows()
     {
         Clean();
         var ads = Wiring.Make<AdmobManager>();
-        ads.admobConfig = new AdmobConfig { interShow = false, showType = 0 };
+        ads.admobConfig = new AdmobConfig { bannerShow = true, interShow = false, showType = 0 };
+        ads.BANNER_ID = "banner-unit";
+        ads.adSizeType = AdBannerSize.MediumRectangle;
+        ads.admobPosition = GoogleMobileAds.Api.AdPosition.Top;
+        ads.hideBannerLoaded = true;
         ads.gameObject.SetActive(true);
-        Host.Step();
+        string log = Wiring.Log(() => Host.Step());
+        Assert.Single(Regex.Matches(log, "BannerView loaded"));
+        Assert.Contains("BannerView loaded a blank ad for banner-unit (300x250, Top), shown", log);
+        Assert.EndsWith("BannerView hidden", log.Trim());
+        Assert.Equal("BannerView shown", Wiring.Log(ads.ShowBanner).Trim());
 
-        string log = Wiring.Log(() =>
+        log = Wiring.Log(() =>
         {
             ads.RequestInterstitial();
             ads.ShowInterstitial();
@@ -67,6 +75,17 @@ public class ServiceTests
 
         log = Wiring.Log(ads.ShowInterstitial);
         Assert.Contains("Interstitial is not ready yet.", log);
+
+        Clean();
+        ads = Wiring.Make<AdmobManager>();
+        ads.admobConfig = new AdmobConfig { bannerShow = false };
+        ads.gameObject.SetActive(true);
+        log = Wiring.Log(() =>
+        {
+            Host.Step();
+            ads.ShowBanner();
+        });
+        Assert.DoesNotContain("BannerView", log);
     }
 
     [Fact]

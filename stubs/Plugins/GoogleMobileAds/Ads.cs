@@ -1,4 +1,5 @@
-// Stand-in for Google Mobile Ads' (AdMob) banner, interstitial and rewarded video: no ad service is reached; a load gives a blank ad.
+// Stand-in for Google Mobile Ads' (AdMob) banner, interstitial and rewarded video: no ad service is reached; a load gives a
+// blank ad. A banner is up from its load, and stays up until hidden.
 using System;
 using UnityEngine;
 
@@ -43,7 +44,7 @@ namespace GoogleMobileAds.Api
             return loaded;
         }
 
-        public void Show()
+        public virtual void Show()
         {
             if (!loaded) return;
             loaded = false;
@@ -56,6 +57,7 @@ namespace GoogleMobileAds.Api
     {
         readonly AdSize size;
         readonly AdPosition position;
+        bool shown;
 
         public BannerView(string adUnitId, AdSize adSize, AdPosition position)
         {
@@ -66,12 +68,27 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
+            shown = request != null;
             Load(request);
         }
 
         protected override string Describe()
         {
-            return " (" + size.width + "x" + size.height + ", " + position + ")";
+            return " (" + size.width + "x" + size.height + ", " + position + "), shown";
+        }
+
+        public override void Show()
+        {
+            if (!IsLoaded() || shown) return;
+            shown = true;
+            Debug.Log("BannerView shown");
+        }
+
+        public void Hide()
+        {
+            if (!shown) return;
+            shown = false;
+            Debug.Log("BannerView hidden");
         }
     }
 
