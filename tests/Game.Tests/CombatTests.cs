@@ -243,6 +243,33 @@ public class CombatTests
     }
 
     [Fact]
+    public void UltimateButtonNeedsAFullMeterAndManaThenKnocksTheEnemyDown()
+    {
+        Fight();
+        SkillData ulti = a.skillDataUlti;
+        Assert.Equal("Kamehameha", ulti.id);
+        float hp = b.health;
+        a.ulti = a.maxUlti - 1;
+        gm.onMouseDown_Ultimate();
+        Assert.Equal(a.maxMana, a.mana);
+        a.ulti = a.maxUlti;
+        a.mana = ulti.mana - 1;
+        gm.onMouseDown_Ultimate();
+        Duel.Run(0.4f);
+        Assert.Equal(ulti.mana - 1, a.mana);
+        Assert.Equal(a.maxUlti, a.ulti);
+        Assert.Equal(hp, b.health);
+
+        a.mana = a.maxMana;
+        gm.onMouseDown_Ultimate();
+        Assert.Equal(a.maxMana - ulti.mana, a.mana);
+        Assert.Equal(0, a.ulti);
+        Duel.Run(0.25f);
+        Assert.Equal(hp - ulti.damage * (1 - b.bonusResist), b.health, 2);
+        Assert.True(b.isKnockdown);
+    }
+
+    [Fact]
     public void KiBlastFliesIntoTheBlockAndTheBombFallsOnItsTarget()
     {
         Fight();

@@ -1317,6 +1317,9 @@ public class GameManager : BaseGameObject {
 	}
 	
 	public void onMouseDown_Ultimate() {
+		if (char0.UseSkillUltimate()) {
+			char0.PlayUltiStartAnim();
+		}
 	}
 	
 	public void ShowUltiScreen(bool isLeft) {
