@@ -18,5 +18,16 @@ public class BootTests
         Assert.Contains("billingSupportedEvent", log);
         Assert.True(Social.localUser.authenticated);
         Assert.True(GPSManager.Instance.IsAuthenticate);
+
+        // A load that is not instant activates its scene once it is ready.
+        var buffer = Wiring.Make<BufferManager>();
+        Object.DontDestroyOnLoad(buffer.gameObject);
+        bool duelLoaded = false;
+        Host.SetScene(2, () => duelLoaded = true);
+        buffer.gameObject.SetActive(true);
+        Host.Step();
+        buffer.LoadScene(2, false);
+        Host.Run(0.5f);
+        Assert.True(duelLoaded);
     }
 }

@@ -270,6 +270,7 @@ public class EconomyTests
         Assert.True(JsonMapper.ToObject(PlayerPrefs.GetString("AchievementClaims"))["achievementUpgraded"].ToBool());
 
         gui.formAchievement.Refresh();
+        rows = gui.formAchievement.listAchievement.items;
         upgraded = row("achievementUpgraded");
         Assert.Equal("CLAIMED", upgraded.txtClaim.text);
         Assert.False(upgraded.btnClaim.interactable);

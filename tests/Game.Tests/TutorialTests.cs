@@ -97,6 +97,8 @@ public class TutorialTests
         Touch(gm.char1.transform.position, 0.3f, 2f);
         Assert.Equal(TutorialAction.FireSkill1Full, tm.listeningTutAction);
         Assert.Equal("HOLD", Hand(tm));
+        Vector3 focus = Camera.main.WorldToScreenPoint(gm.char1.transform.position) + Vector3.up * 0.2f * ConfigManager.sreenRate;
+        Assert.True(Vector3.Distance(focus, tm.focusBox.target.position) < 0.05f); // the boss, with the step's offset
         Touch(gm.char1.transform.position, 3f, 2f);
         Assert.Equal("Well done! Tap to continue.", gm.dialogBox.txtDialog.text);
         Assert.True(gm.charCtrl.isBlocked);

@@ -107,7 +107,7 @@ public class BoxedMask : MonoBehaviour
         Vector3 offset = new Vector3())
     {
         targetTrans = trans;
-        FocusOn(trans.position, size, fromStart, true);
+        FocusOn(trans.position, size, fromStart, trackWorldPos, offset);
     }
 
     public void FocusOn(Vector3 pos, Vector2 size, bool fromStart = true, bool trackWorldPos = true,

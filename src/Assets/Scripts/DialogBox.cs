@@ -93,6 +93,7 @@ public class DialogBox : MonoBehaviour
 
     public void PlayTypeDialog(string content)
     {
+        targetContent = content;
         txtDialog.text = content;
     }
 

@@ -33,6 +33,7 @@ public class BufferManager : MonoBehaviour {
 			float progress = async.progress;
 			if (async.progress >= 0.89f) {
 				progress = 1f;
+				async.allowSceneActivation = true;
 			}
 		}
 	}

@@ -28,6 +28,7 @@ public class ListBase : MonoBehaviour
 			{
 				Destroy(items[i].gameObject);
 			}
+			items.Clear();
 		}
 		
 		if (listData == null)

@@ -9,6 +9,8 @@ public class ListItem : MonoBehaviour
 	public Text txtValue;
 	public JsonData itemData;
 	public Color highlightColor;
+	Color normalColor;
+	bool normalColorKept;
 
 	protected virtual void Start()
 	{
@@ -26,8 +28,15 @@ public class ListItem : MonoBehaviour
 		if (txtValue != null)
 		{
 			txtValue.text = itemData == null ? string.Empty : itemData["value"].ToString();
+			if (!normalColorKept)
+			{
+				normalColor = txtValue.color;
+				normalColorKept = true;
+			}
 			if (itemData.ContainsKey("highlight") && itemData["highlight"].ToBool())
 				txtValue.color = highlightColor;
+			else
+				txtValue.color = normalColor;
 		}
 	}
 }
