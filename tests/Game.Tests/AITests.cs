@@ -75,6 +75,13 @@ public class AITests
         Assert.True(ai.TakeInstantAction());
         Assert.False(boss.isUsingFocus);
         Assert.Contains("STOP FOCUSING", actions);
+        boss.health = boss.maxHealth * 0.1f;
+        ai.UseFocus(false); // focusing for health goes on while the mana is full
+        ai.TakeInstantAction();
+        Assert.True(boss.isUsingFocus);
+        boss.health = boss.maxHealth;
+        Assert.True(ai.TakeInstantAction());
+        Assert.False(boss.isUsingFocus);
 
         boss.AddSkillCooldown("Ki Blast", 1);
         boss.AddSkillCooldown("Energy Bomb", 1);

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -84,6 +85,14 @@ public class CombatTests
         Host.Step();
         a.TeleportTo(new Vector2(-3, 0));
         Assert.Equal(1f, a.transform.position.x);
+
+        a.bce.SetPos("0,0,0"); // the clip event that shifts the hero, on a device with a decimal comma
+        Vector3 home = a.transform.localPosition;
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        a.bce.SetPos("0,0.5,1.5");
+        CultureInfo.CurrentCulture = culture;
+        Assert.Equal(home + new Vector3(-1.5f, 0.5f), a.transform.localPosition);
     }
 
     // One swing: the attack trigger, then the clip's attack frame; the box strikes after its delay.
@@ -353,6 +362,10 @@ public class CombatTests
     public void LethalHitEndsTheRoundUnlessTheHeroCannotDie()
     {
         Fight();
+        float health = b.health;
+        Assert.Equal(30, b.TakeHit(30, null)); // damage with no attack box behind it
+        Assert.Equal(health - 30, b.health);
+
         b.canDie = false; // as training and the tutorial set it
         b.health = 0;
         Assert.False(b.isDead);

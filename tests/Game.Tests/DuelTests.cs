@@ -91,8 +91,11 @@ public class DuelTests
     public void VersusLossKeepsTheBetAndReplayOrQuitFollowTheBoard()
     {
         GameManager gm = Duel.Build("Hulk", "Frieza", "Map3", false, 3);
+        Duel.WarmUp();
+        gm.score = 100;
         KillRounds(gm, false, 2);
         Assert.Equal(1, gm.gameWinner);
+        Assert.Equal(130, gm.score, 3); // stage 3 adds 30% once, at the match's end
         Assert.Equal("DEFEATED", gm.scoreBoard.txtTitle.text);
         Assert.Equal(1, ConfigManager.DATA_GAMESAVE["loseStreakVS"].ToInt());
         Assert.Equal(500, ConfigManager.DATA_GAMESAVE["gold"].ToInt());

@@ -62,7 +62,7 @@ public class BaseCharEvent : MonoBehaviour
 	public void SetPos(string pos) {
 		string[] _pos = pos.Split(',');
 
-		transform.parent.localPosition = parentOriPos + new Vector3(-float.Parse(_pos[2]), float.Parse(_pos[1]));
+		transform.parent.localPosition = parentOriPos + new Vector3(-float.Parse(_pos[2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(_pos[1], System.Globalization.CultureInfo.InvariantCulture));
 	}
 
 	void Start() {

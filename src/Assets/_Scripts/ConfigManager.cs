@@ -290,7 +290,7 @@ public class ConfigManager : MonoBehaviour {
 		for (int i = 0; i < DATA_GAMESAVE["upgrades"].Count; i++) {
 			int level = DATA_GAMESAVE["upgrades"][i].ToInt();
 			if (level == 0) continue;
-			float amt = CONFIG_Upgrades[i]["incr"][0].ToFloat();
+			float amt = CONFIG_Upgrades[DATA_GAMESAVE["upgrades"].GetKeyByIndex(i)]["incr"][0].ToFloat();
 			power += (amt * level);
 		}
 		string emblemId = DATA_GAMESAVE["equipped"]["emblem"].ToString();

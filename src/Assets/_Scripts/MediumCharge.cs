@@ -58,6 +58,7 @@ public class MediumCharge : MonoBehaviour {
 			}
 			var curScale = Mathf.Floor(mult) / maxMult + 1;
 			if(curScale != currentScale) {
+				currentScale = curScale;
 				foreach (KeyValuePair<ParticleSystem, float> kvp in oriSize) {
 					kvp.Key.startSize = kvp.Value * curScale;
 				}

@@ -1547,7 +1547,7 @@ public class BaseCharacter : MonoBehaviour
 		
 		if (isReleasingMedium) {
 			isReleasingMedium = false;
-			StopCoroutine(_ReleaseMedium());
+			StopCoroutine(releaseMedium);
 		}
 		
 		if (this.currentFireFinishingTime > 0) {
@@ -1556,10 +1556,10 @@ public class BaseCharacter : MonoBehaviour
 		}
 		
 		float finalDamage = 1f;
-		if (sourceAttack.isMelee) {
+		if (sourceAttack != null && sourceAttack.isMelee) {
 			finalDamage *= (1 + sourceAttack.owner.bonusMelee - this.bonusArmor);
 		}
-		else {
+		else if (sourceAttack != null) {
 			finalDamage *= (1 + sourceAttack.owner.bonusSpell - this.bonusResist);
 		}
 		
@@ -2480,11 +2480,12 @@ public class BaseCharacter : MonoBehaviour
 	
 	public void ReleaseMedium() {
 		if (!this.isReleasingMedium) {
-			StartCoroutine(this._ReleaseMedium());
+			StartCoroutine(releaseMedium = this._ReleaseMedium());
 		}
 	}
 	
 	public bool isReleasingMedium;
+	IEnumerator releaseMedium;
 	
 	public IEnumerator _ReleaseMedium() {
 		if (this.asChargeUp != null) {

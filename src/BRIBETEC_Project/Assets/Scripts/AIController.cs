@@ -239,6 +239,7 @@ public class AIController : MonoBehaviour {
 
     public bool[] GetRangedUnsafeHeightLevels () {
         bool[] unsafeHeightLevels = new bool[aiCols.Length];
+        incomingRangedType = AttackBox.HitType.Normal;
 
         if (targetBC.bcEnemy.skillDataSmall.isInstant) {
             if (targetBC.bcEnemy.isReleasingMedium || targetBC.bcEnemy.currentFireFinishingTime > 0f) {
@@ -272,6 +273,9 @@ public class AIController : MonoBehaviour {
                 RaycastHit2D hitUnit3 = Physics2D.Raycast (colBounds[1], proj.targetDirection, incomingDetectRange, 1 << LayerMask.NameToLayer ("AI Collider"));
 
                 if (hitUnit.collider != null || hitUnit2.collider != null || hitUnit3.collider != null) {
+                    if (proj.hitType > incomingRangedType) {
+                        incomingRangedType = proj.hitType;
+                    }
                     if (hitUnit.collider != null) {
                         for (int j = 0; j < aiCols.Length; j++) {
                             if (hitUnit.collider.gameObject == aiCols[j].gameObject) {
@@ -528,7 +532,7 @@ public class AIController : MonoBehaviour {
             } else {
                 bool isReady = false;
                 if (isEnemyChargingBeam && currentKnockdownEscapeTime > 0f) {
-                    if (targetBC.bcEnemy.transform.position.x < GameManager.maxCharDistance * 0.7f) {
+                    if (Mathf.Abs (targetBC.bcEnemy.transform.position.x - targetBC.transform.position.x) < GameManager.maxCharDistance * 0.7f) {
                         targetBC.SelectedSkillSlot = 0;
                         targetMedMultOverride = 2f;
                         isReady = true;
@@ -968,6 +972,7 @@ public class AIController : MonoBehaviour {
     }
 
     public void UseFocus (bool isMana) {
+        isFocusingForMana = isMana;
         CalcNextFocus ();
 
         targetBC.UseSkillFocus ();

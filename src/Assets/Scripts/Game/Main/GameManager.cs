@@ -355,7 +355,9 @@ public class GameManager : BaseGameObject {
 
 		// Adjust rep&gold reward depending on stage level
 		float stageMult=ConfigManager.CONFIG_Game["reward"]["difMult"].ToFloat() * stageLevel + 1;
-		score*=stageMult;
+		if (char0Score >= winScore || char1Score >= winScore) {
+			score*=stageMult;
+		}
 
 		string droppedEmblem=null;
 
