@@ -36,7 +36,7 @@ public class PopUpUpgrade : PopUpBase
 					SingletonGame<GPSManager>.Instance.UnLockAchievement (Achievement.achievementMaxedOut, null);
 					bool isMax = true;
 					for (int i = 0; i < ConfigManager.DATA_GAMESAVE ["upgrades"].Count; i++) {
-						if (ConfigManager.DATA_GAMESAVE ["upgrades"] [i].ToInt () < ConfigManager.CONFIG_Upgrades [i] ["incr"].Count) {
+						if (ConfigManager.DATA_GAMESAVE ["upgrades"] [i].ToInt () < ConfigManager.CONFIG_Upgrades [ConfigManager.DATA_GAMESAVE ["upgrades"].GetKeyByIndex (i)] ["incr"].Count) {
 							isMax = false;
 							break;
 						}

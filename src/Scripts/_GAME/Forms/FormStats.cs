@@ -26,7 +26,7 @@ public class FormStats : FormBase {
     {
         JsonData itemData = new JsonData();
 
-        int level = ConfigManager.DATA_GAMESAVE["upgrades"][i].ToInt();
+        int level = ConfigManager.DATA_GAMESAVE["upgrades"][ConfigManager.CONFIG_Upgrades.GetKeyByIndex(i)].ToInt();
         itemData["level"] = level;
 
         string id = ConfigManager.CONFIG_Upgrades.GetKeyByIndex(i);
