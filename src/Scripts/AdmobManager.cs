@@ -21,7 +21,7 @@ public class AdmobManager : Singleton<AdmobManager> {
 		DontDestroyOnLoad (gameObject);
 		AdmobManager[] GCs = FindObjectsOfType<AdmobManager> ();
 		if (GCs.Length > 1) {
-			Destroy (GCs [1].gameObject);
+			Destroy (gameObject);
 		}
 	}
 
@@ -134,6 +134,8 @@ public class AdmobManager : Singleton<AdmobManager> {
 	public void RequestInterstitial()
 	{
 		string adUnitId = INTERSTITIAL_ID;
+		if (interstitial != null)
+			interstitial.Destroy();
 		interstitial = new InterstitialAd(adUnitId);
 		interstitial.OnAdLoaded += HandleInterstitialLoaded;
 		interstitial.OnAdFailedToLoad += HandleInterstitialFailedToLoad;

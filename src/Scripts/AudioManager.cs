@@ -75,7 +75,7 @@ public class AudioManager : MonoBehaviour {
 			go.transform.parent = audioContainer;
 			go.transform.position = pos;
 			aSrc = go.AddComponent<AudioSource>();
-			go.AddComponent<AutoDestroyAudio>();
+			go.AddComponent<AutoDestroyAudio>().enabled = delay <= 0;
 			go.name = clip.name;
 		} else {
 			aSrc = staticAudioContainer.AddComponent<AudioSource>();
@@ -114,6 +114,8 @@ public class AudioManager : MonoBehaviour {
 
 		aSrc.Play();
 		playingASrcs.Add(aSrc);
+		if (aSrc.GetComponent<AutoDestroyAudio>() != null)
+			aSrc.GetComponent<AutoDestroyAudio>().enabled = true;
 	}
 
 	public void FadeOut(AudioSource aSrc, float fadeTime = 0.2f)

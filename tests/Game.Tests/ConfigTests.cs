@@ -32,6 +32,7 @@ public class ConfigTests
         JsonData old = ConfigManager.LoadConfig("GameSave");
         ((IDictionary)old).Remove("rep");
         ((IDictionary)old["upgrades"]).Remove("Mana");
+        ((IDictionary)old).Remove("tutorial");
         old["gold"] = 42;
         old["upgrades"]["Health"] = 3;
         PlayerPrefs.SetString("GameSave", old.ToJson());
@@ -43,6 +44,18 @@ public class ConfigTests
         Assert.Equal(3, save["upgrades"]["Health"].ToInt());
         Assert.Equal(50, save["rep"].ToInt());
         Assert.Equal(0, save["upgrades"]["Mana"].ToInt());
+        Assert.False(save["tutorial"]["Level4"]["isDone"].ToBool());
+    }
+
+    [Fact]
+    public void SharedHelpersMoveSectionsWriteHexAndMakePrefabs()
+    {
+        Host.Reset();
+        Assert.Equal(new[] { 0, 3, 4, 1, 2, 5 }, new[] { 0, 1, 2, 3, 4, 5 }.MoveSection(1, 3, 2));
+        Assert.Equal("20FF00", new Color(0.124f, 1, 0).ToHex());
+        var parent = new GameObject("Parent");
+        GameObject made = parent.InstantiatePrefab<GameObject>(new GameObject("Item"));
+        Assert.Equal(parent.transform, made.transform.parent);
     }
 
     [Fact]

@@ -215,6 +215,10 @@ public class DuelTests
     {
         GameManager gm = Duel.Build("Goku", "Hulk", "Map4", false, 0);
         GameManager.mapWidth = GameManager.mapHeight = 0;
+        var map = Resources.Load<GameObject>("Prefabs/Environment/Maps/Map4").GetComponent<EnvironmentManager>();
+        map.farLayer.position = Vector3.up * 2; // as the map places it
+        map.farMinY = -1;
+        map.farMaxY = 1;
         Duel.WarmUp();
         Assert.Equal("Map4", EnvironmentManager.instance.name);
         Assert.Equal(10f, GameManager.mapHeight);
@@ -226,6 +230,8 @@ public class DuelTests
         Assert.Equal(2, cf.zoomLevel);
         Assert.Equal(GameManager.maxCamSize, cf.cam.orthographicSize, 2);
         Assert.True(cf.transform.position.x > 1f);
+        Assert.Equal(0, cf.transform.position.y, 3); // the low camera: the far layer its minimum below where it was placed
+        Assert.Equal(1, EnvironmentManager.instance.farLayer.position.y, 3);
 
         var am = AudioManager.instance;
         AudioSource src = am.Play(gm.acVictory);
@@ -235,5 +241,11 @@ public class DuelTests
         Host.Run(1f);
         Assert.DoesNotContain(src, am.playingASrcs);
         Assert.True(src == null);
+
+        AudioSource late = am.Play(gm.acVictory, pos: Vector3.one, delay: 0.5f); // a sound placed in the world, later
+        Host.Run(0.6f);
+        Assert.True(late != null && late.isPlaying);
+        Host.Run(1f);
+        Assert.True(late == null);
     }
 }

@@ -49,11 +49,11 @@ public class EnvironmentManager : MonoBehaviour
 			oldCamPos = CameraFollow.instance.transform.position;
 			float perHeight = (CameraFollow.instance.transform.position.y - GameManager.minCamHeight) / (GameManager.maxCamHeight - GameManager.minCamHeight);
 			
-			farLayer.position = new Vector3(farRateX * CameraFollow.instance.transform.position.x, (farMaxY - farMinY) * perHeight , farLayer.position.z);
-			midLayer.position = new Vector3(midRateX * CameraFollow.instance.transform.position.x, (midMaxY - midMinY) * perHeight , midLayer.position.z);
-			nearLayer.position = new Vector3(nearRateX * CameraFollow.instance.transform.position.x, (nearMaxY - nearMinY) * perHeight , nearLayer.position.z);
-			nearerLayer.position = new Vector3(nearerRateX * CameraFollow.instance.transform.position.x, (nearerMaxY - nearerMinY) * perHeight , nearerLayer.position.z);
-			nearestLayer.position = new Vector3(nearestRateX * CameraFollow.instance.transform.position.x, (nearestMaxY - nearestMinY) * perHeight , nearestLayer.position.z);
+			farLayer.position = new Vector3(farRateX * CameraFollow.instance.transform.position.x, farOriY + farMinY + (farMaxY - farMinY) * perHeight , farLayer.position.z);
+			midLayer.position = new Vector3(midRateX * CameraFollow.instance.transform.position.x, midOriY + midMinY + (midMaxY - midMinY) * perHeight , midLayer.position.z);
+			nearLayer.position = new Vector3(nearRateX * CameraFollow.instance.transform.position.x, nearOriY + nearMinY + (nearMaxY - nearMinY) * perHeight , nearLayer.position.z);
+			nearerLayer.position = new Vector3(nearerRateX * CameraFollow.instance.transform.position.x, nearerOriY + nearerMinY + (nearerMaxY - nearerMinY) * perHeight , nearerLayer.position.z);
+			nearestLayer.position = new Vector3(nearestRateX * CameraFollow.instance.transform.position.x, nearestOriY + nearestMinY + (nearestMaxY - nearestMinY) * perHeight , nearestLayer.position.z);
 			
 			if(isOutsideObjDisabled)
 			{

@@ -11,6 +11,7 @@ public static class ExtensionMethods
 {
 	private const float k_BezierEaseIn = 2f;
 	private const float k_BezierLinear = 0f;
+	static readonly System.Random sharedRandom = new System.Random();
 
 	public static void SetTangents(this AnimationCurve animationCurve, int index, float inTangent, float outTangent)
 	{
@@ -77,9 +78,9 @@ public static class ExtensionMethods
 	
 	public static string ToHex(this Color color)
 	{
-		float r = color.r * 255f;
-		float g = color.g * 255f;
-		float b = color.b * 255f;
+		float r = Mathf.Round(color.r * 255f);
+		float g = Mathf.Round(color.g * 255f);
+		float b = Mathf.Round(color.b * 255f);
 		
 		string firstChar = Utils.GetHex(Mathf.FloorToInt(r / 16f)).ToString();
 		string secondChar = Utils.GetHex(Mathf.RoundToInt(r % 16f)).ToString();
@@ -104,12 +105,12 @@ public static class ExtensionMethods
 	
 	public static float PlusAbsolute(this float @this, float increment)
 	{
-		return (Mathf.Abs (@this) + increment) * (@this > 0 ? 1 : -1);
+		return (Mathf.Abs (@this) + increment) * (@this >= 0 ? 1 : -1);
 	}
 	
 	public static int PlusAbsolute(this int @this, int increment)
 	{
-		return (Mathf.Abs (@this) + increment) * (@this > 0 ? 1 : -1);
+		return (Mathf.Abs (@this) + increment) * (@this >= 0 ? 1 : -1);
 	}
 	
 	public static string[] ToArrayString(this JsonData @this)
@@ -275,7 +276,7 @@ public static class ExtensionMethods
 	/// </summary>
 	public static void Shuffle<T>(this IList<T> list)
 	{
-		System.Random rng = new System.Random();
+		System.Random rng = sharedRandom;
 		int n = list.Count;
 		while (n > 1)
 		{
@@ -315,7 +316,7 @@ public static class ExtensionMethods
 			}
 		}
 		
-		System.Random rng = new System.Random();
+		System.Random rng = sharedRandom;
 		int n = jsonData.Count;
 		while (n > 1)
 		{
@@ -446,7 +447,8 @@ public static class ExtensionMethods
 	
 	public static JsonData RemoveString(this JsonData data, string value)
 	{
-		data.RemoveAt(data.IndexOf(value));
+		if (data.IndexOf(value) >= 0)
+			data.RemoveAt(data.IndexOf(value));
 		return data;
 	}
 	
@@ -467,7 +469,7 @@ public static class ExtensionMethods
 		{
 			itemGO.AddComponent(typeof(T));
 		}
-		item = itemGO.GetComponent(typeof(T)) as T;
+		item = typeof(T) == typeof(GameObject) ? itemGO as T : itemGO.GetComponent(typeof(T)) as T;
 		
 		return item;
 	}
@@ -515,7 +517,7 @@ public static class ExtensionMethods
 	
 	public static IEnumerable<T> MoveSection<T>(this IEnumerable<T> @this, int insertionPoint, int startIndex, int numElements)
 	{
-		for (int i = 0; i < startIndex; i++)
+		for (int i = 0; i < Math.Min(insertionPoint, startIndex); i++)
 			yield return @this.ElementAt(i);
 		
 		if (insertionPoint < startIndex)
@@ -605,6 +607,10 @@ public static class ExtensionMethods
 					else if(@this[i].IsBoolean)
 					{
 						cloneData[@this.GetKeyByIndex(i)] = @this[i].ToBool();
+					}
+					else
+					{
+						cloneData[@this.GetKeyByIndex(i)] = @this[i].CloneData();
 					}
 				}
 			}

@@ -51,6 +51,16 @@ namespace GoogleMobileAds.Api
             if (OnAdOpening != null) OnAdOpening(this, EventArgs.Empty);
             if (OnAdClosed != null) OnAdClosed(this, EventArgs.Empty);
         }
+
+        // Releases the ad: it is no longer loaded and raises no more events.
+        public void Destroy()
+        {
+            loaded = false;
+            OnAdLoaded = null;
+            OnAdFailedToLoad = null;
+            OnAdOpening = null;
+            OnAdClosed = null;
+        }
     }
 
     public class BannerView : AdBase
