@@ -114,8 +114,9 @@ public class AudioManager : MonoBehaviour {
 
 		aSrc.Play();
 		playingASrcs.Add(aSrc);
-		if (aSrc.GetComponent<AutoDestroyAudio>() != null)
-			aSrc.GetComponent<AutoDestroyAudio>().enabled = true;
+		AutoDestroyAudio autoDestroy = aSrc.GetComponent<AutoDestroyAudio>();
+		if (autoDestroy != null)
+			autoDestroy.enabled = true;
 	}
 
 	public void FadeOut(AudioSource aSrc, float fadeTime = 0.2f)

@@ -447,8 +447,9 @@ public static class ExtensionMethods
 	
 	public static JsonData RemoveString(this JsonData data, string value)
 	{
-		if (data.IndexOf(value) >= 0)
-			data.RemoveAt(data.IndexOf(value));
+		int index = data.IndexOf(value);
+		if (index >= 0)
+			data.RemoveAt(index);
 		return data;
 	}
 	
