@@ -171,7 +171,7 @@ public class AttackBox : MonoBehaviour {
 
 	public virtual void ShowFloorDetail(Vector3 hitPos = new Vector3())
 	{
-		int maxPowerMult = 2;
+		int particlesPerPower = 2;
 		GameObject go = PoolManager.GetObject ("Prefabs/Effects/GroundDirtHit");
 		ParticleSystem ps = go.GetComponent<ParticleSystem> ();
 		ps.transform.SetParent(GameManager.instance.projectileContainer);
@@ -183,7 +183,7 @@ public class AttackBox : MonoBehaviour {
 
 		ParticleSystem[] pss = ps.GetComponentsInChildren<ParticleSystem> ();
 		for (int i = 0; i < pss.Length; i++) {
-			pss [i].maxParticles = ((int)powerMult) * maxPowerMult;
+			pss [i].maxParticles = ((int)powerMult) * particlesPerPower;
 		}
 	}
 
@@ -250,8 +250,8 @@ public class AttackBox : MonoBehaviour {
 						}
 					}
 
-					float apDmgd = bc.TakeHit(damage * powerMult * (isCrit ? owner.critMult : 1) * baseScale, this);
-					owner.hitLand (bc, apDmgd, this);
+					float finalDamage = bc.TakeHit(damage * powerMult * (isCrit ? owner.critMult : 1) * baseScale, this);
+					owner.hitLand (bc, finalDamage, this);
 					ShowHitEffect(bc, hitPos, " char " + bc.name, isCrit);
 
 					if (isHiddenOnImpact) {

@@ -51,7 +51,7 @@ public class IngameGUIManager : MonoBehaviour {
 		instance = this;
 
 
-		twnPos_OpenGate = twnPos_CloseGate.gameObject.AddComponent<TweenPosition>() as TweenPosition;
+		twnPos_OpenGate = twnPos_CloseGate.gameObject.AddComponent<TweenPosition>();
 		twnPos_OpenGate.from = new Vector3(0,794,0);
 		twnPos_OpenGate.to = new Vector3(0,2500,0);
 		twnPos_OpenGate.duration = 0.4f;
@@ -135,13 +135,10 @@ public class IngameGUIManager : MonoBehaviour {
 		EnableStartButton();
 		isMenuShown = false;
 		
-		float delay=0f;
-
 		if(formSettings.isOpened){
 			formSettings.Close();
 			
-			delay = formSettings.twnWidthU_inner.duration;
-			StartCoroutine( HideMenu( delay ) );
+			StartCoroutine( HideMenu( formSettings.twnWidthU_inner.duration ) );
 		}
 		else {
 			ActuallyHideMenu();

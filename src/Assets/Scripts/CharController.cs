@@ -212,7 +212,7 @@ public class CharController : MonoBehaviour
 	void On_DoubleTap (Gesture gesture) {
 		if (isBlocked || !GameManager.isGameStarted || isMouseNearEdge() || isAnalog) return;
 
-		Vector2 ray = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+		Vector2 touchWorldPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 
 		if (gesture.pickedObject == targetBC.clickBox.gameObject) {
 			targetBC.UseSkillSonicBlast();
@@ -247,11 +247,11 @@ public class CharController : MonoBehaviour
 		bool isStun = currStateName.In(BaseCharacter.lightHitClipNames);
 		bool isDash = currStateName.In(BaseCharacter.dashClipNames);
 
-		Vector2 ray = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+		Vector2 touchWorldPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 		if (gesture.pickedObject == targetBC.bcEnemy.clickBox.gameObject) {
 
 			if (targetBC.currentMediumChargeTime > 0) {
-				targetBC.targetFirePos = ray;
+				targetBC.targetFirePos = touchWorldPos;
 			} else if(isIdle || isStun || isDash) {
 				if (targetBC.tmpSelectedSkillSLot == targetBC.SelectedSkillSlot) {
 	                if (Mathf.Abs(targetBC.transform.position.x - targetBC.bcEnemy.transform.position.x) > ConfigManager.maxDashRange) {

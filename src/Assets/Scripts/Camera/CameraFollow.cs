@@ -66,8 +66,7 @@ public class CameraFollow : MonoBehaviour {
 	public float GetCamWidth() {
 		float camHalfHeight = cam.orthographicSize;
 		float camHalfWidth = cam.aspect * camHalfHeight;
-		float fullWidth = camHalfWidth * 2f;
-		return fullWidth;
+		return camHalfWidth * 2f;
 	}
 	
 	// Update is called once per frame
@@ -195,10 +194,9 @@ public class CameraFollow : MonoBehaviour {
 	}
 
 	public bool isOutsideViewport(Renderer sr) {
-		Vector3 sr1 = cam.WorldToScreenPoint(new Vector3(sr.bounds.center.x + sr.bounds.size.x / 2f, 0, 0));
-		Vector3 sr2 = cam.WorldToScreenPoint(new Vector3(sr.bounds.center.x - sr.bounds.size.x / 2f, 0, 0));
+		Vector3 rightEdge = cam.WorldToScreenPoint(new Vector3(sr.bounds.center.x + sr.bounds.size.x / 2f, 0, 0));
+		Vector3 leftEdge = cam.WorldToScreenPoint(new Vector3(sr.bounds.center.x - sr.bounds.size.x / 2f, 0, 0));
 
-		bool a = sr1.x < 0 || sr2.x > cam.pixelWidth;
-		return a;
+		return rightEdge.x < 0 || leftEdge.x > cam.pixelWidth;
 	}
 }

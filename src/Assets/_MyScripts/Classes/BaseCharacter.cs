@@ -1181,11 +1181,11 @@ public class BaseCharacter : MonoBehaviour
 
 		if (skillDataSmall != null && !isKnockdown) {
 			if (isQueuedInitRelRot) {
-				bool bne = false;
+				bool hasBoneHip = false;
 				if (bone_hip != null) {
-					bne = true;
+					hasBoneHip = true;
 				}
-				if (bne && currentClipName.Contains("charge")) {
+				if (hasBoneHip && currentClipName.Contains("charge")) {
 					isQueuedInitRelRot = false;
 					bone_hip.localRotation = new Quaternion();
 					rot_BoneHip.rotation = bone_hip.rotation;
@@ -1555,15 +1555,15 @@ public class BaseCharacter : MonoBehaviour
 			isBreakingFireFinishingTime = true;
 		}
 		
-		float finalDamage = 1f;
+		float damageMult = 1f;
 		if (sourceAttack != null && sourceAttack.isMelee) {
-			finalDamage *= (1 + sourceAttack.owner.bonusMelee - this.bonusArmor);
+			damageMult *= (1 + sourceAttack.owner.bonusMelee - this.bonusArmor);
 		}
 		else if (sourceAttack != null) {
-			finalDamage *= (1 + sourceAttack.owner.bonusSpell - this.bonusResist);
+			damageMult *= (1 + sourceAttack.owner.bonusSpell - this.bonusResist);
 		}
 		
-		float pureDamage = this.isImmortal ? 0 : damage * finalDamage;
+		float pureDamage = this.isImmortal ? 0 : damage * damageMult;
 
 		if (onGettingAttacked != null) {
 			onGettingAttacked();
@@ -1626,7 +1626,7 @@ public class BaseCharacter : MonoBehaviour
 		}
 
 		if (this.teamId == 1) {
-			GameManager.instance.score += (float)pureDamage + (float)pureDamage*GameManager.instance.comboBonusRate;
+			GameManager.instance.score += pureDamage + pureDamage*GameManager.instance.comboBonusRate;
 
 			GameManager.instance.AddCombo();
 			
@@ -1723,8 +1723,7 @@ public class BaseCharacter : MonoBehaviour
 
 	public AudioSource PlaySound(AudioClip[] acs) {
 		AudioClip ac = acs [Random.Range (0, acs.Length)];
-		AudioSource audioSource = AudioManager.instance.Play (ac, true, transform.position);
-		return audioSource;
+		return AudioManager.instance.Play (ac, true, transform.position);
 	}
 	
 	public virtual bool isBusyPlayingAnim() {
@@ -1806,7 +1805,7 @@ public class BaseCharacter : MonoBehaviour
 			statData = ConfigManager.CONFIG_CHARACTERS[this.gameObject.name];
 		}
 		
-		float melee_elemAdv = emblemMagnitude;
+		float emblemBonus = emblemMagnitude;
 		
 		sonicId = ConfigManager.DATA_GAMESAVE["bosses"][this.name]["sonic"].ToString();
 		sonicBlastData = ConfigManager.CONFIG_SmallSkillData[sonicId];
@@ -1831,25 +1830,25 @@ public class BaseCharacter : MonoBehaviour
 		if (extraStats != null) { //By emblem
 			float val = extraStats["Armor"].ToFloat() * 0.01f;
 			if (val > 0) {
-				val += melee_elemAdv;
+				val += emblemBonus;
 			}
 			bonusArmor += val;
 			
 			val = extraStats["Resist"].ToFloat() * 0.01f;
 			if (val > 0) {
-				val += melee_elemAdv;
+				val += emblemBonus;
 			}
 			bonusResist += val;
 			
 			val = extraStats["Melee"].ToFloat() * 0.01f;
 			if (val > 0) {
-				val += melee_elemAdv;
+				val += emblemBonus;
 			}
 			bonusMelee += val;
 			
 			val = extraStats["Spell"].ToFloat() * 0.01f;
 			if (val > 0) {
-				val += melee_elemAdv;
+				val += emblemBonus;
 			}
 			bonusSpell += val;
 		}
@@ -1890,13 +1889,13 @@ public class BaseCharacter : MonoBehaviour
 		if (extraStats != null) {
 			float val = extraStats["Health"].ToFloat() * 0.01f;
 			if (val > 0) {
-				val += melee_elemAdv * (teamId == 0 ? 2 : 1);
+				val += emblemBonus * (teamId == 0 ? 2 : 1);
 			}
 			maxHealth += maxHealth * val;
 			
 			val = extraStats["HP Regen"].ToFloat() * 0.01f;
 			if (val > 0) {
-				val += melee_elemAdv;
+				val += emblemBonus;
 			}
 			genHPPerSec += genHPPerSec * val;
 		}
@@ -1929,13 +1928,13 @@ public class BaseCharacter : MonoBehaviour
 		if (extraStats != null) {
 			float val = extraStats["Mana"].ToFloat() * 0.01f;
 			if (val > 0) {
-				val += melee_elemAdv;
+				val += emblemBonus;
 			}
 			maxMana += maxMana * val;
 			
 			val = extraStats["MP Regen"].ToFloat() * 0.01f;
 			if (val > 0) {
-				val += melee_elemAdv;
+				val += emblemBonus;
 			}
 			genManaPerSec += genManaPerSec * val;
 		}
@@ -1960,13 +1959,13 @@ public class BaseCharacter : MonoBehaviour
 		if (extraStats != null) {
 			float val = extraStats["Crit Rate"].ToFloat() * 0.01f;
 			if (val > 0) {
-				val += melee_elemAdv;
+				val += emblemBonus;
 			}
 			critRate += val;
 			
 			val = extraStats["Crit Power"].ToFloat() * 0.01f;
 			if (val > 0) {
-				val += melee_elemAdv;
+				val += emblemBonus;
 			}
 			critMult += val;
 		}
@@ -2197,8 +2196,7 @@ public class BaseCharacter : MonoBehaviour
 		}
 		
 		if (spriteId != null) {
-			Sprite newSprite = Resources.Load<Sprite>("Prefabs/Characters/AddOn/Face/" + spriteId);
-			bodySprite_Face.sprite = newSprite;
+			bodySprite_Face.sprite = Resources.Load<Sprite>("Prefabs/Characters/AddOn/Face/" + spriteId);
 		}
 		
 		bodySprite_Face.gameObject.SetActive(true);
@@ -2298,18 +2296,18 @@ public class BaseCharacter : MonoBehaviour
 			return mediumCharges[new KeyValuePair<SkillData, Transform>(sd, mount)];
 		}
 		else {
-			MediumCharge go = (Instantiate(Resources.Load<GameObject>("Prefabs/Effects/Charges/" + sd.id)) as GameObject).GetComponent<MediumCharge>();
-			mediumCharges.Add(new KeyValuePair<SkillData, Transform>(sd, mount), go);
-			go.name = "[Charge] " + sd.id;
-			go.owner = this;
-			go.sd = sd;
-			go.effectMain.Stop(true);
+			MediumCharge mc = Instantiate(Resources.Load<GameObject>("Prefabs/Effects/Charges/" + sd.id)).GetComponent<MediumCharge>();
+			mediumCharges.Add(new KeyValuePair<SkillData, Transform>(sd, mount), mc);
+			mc.name = "[Charge] " + sd.id;
+			mc.owner = this;
+			mc.sd = sd;
+			mc.effectMain.Stop(true);
 			if (mount != null) {
-				go.transform.SetParent(mount);
-				go.transform.ZeroToParent(true, true);
+				mc.transform.SetParent(mount);
+				mc.transform.ZeroToParent(true, true);
 			}
 			
-			return go;
+			return mc;
 		}
 	}
 	
@@ -2514,8 +2512,7 @@ public class BaseCharacter : MonoBehaviour
 			else {
 				queuedSkillFireTimes--;
 			}
-			int ind = lastHandIndex == 0 ? 1 : 0;
-			index = ind;
+			index = lastHandIndex == 0 ? 1 : 0;
 			lastHandIndex = index;
 			break;
 		case "kame":

@@ -187,8 +187,7 @@ public class AIController : MonoBehaviour {
 
         availableSkills = new List<string> ();
         for (int i = 0; i < ConfigManager.DATA_GAMESAVE["bosses"][targetBC.name]["small"].Count; i++) {
-            string tempSkillId = ConfigManager.DATA_GAMESAVE["bosses"][targetBC.name]["small"][i].ToString ();
-            availableSkills.Add (tempSkillId);
+            availableSkills.Add (ConfigManager.DATA_GAMESAVE["bosses"][targetBC.name]["small"][i].ToString ());
         }
     }
 
@@ -363,8 +362,7 @@ public class AIController : MonoBehaviour {
                 }
             }
             if (safeHeightLevels.Count > 0) {
-                int rndHeight = safeHeightLevels[Random.Range (0, safeHeightLevels.Count)];
-                targetHeightLevel = rndHeight;
+                targetHeightLevel = safeHeightLevels[Random.Range (0, safeHeightLevels.Count)];
                 if (onAction != null) {
                     onAction.Invoke ("CHANGE HEIGHT");
                 }
@@ -517,11 +515,11 @@ public class AIController : MonoBehaviour {
 
         float meleeChance = 0.5f; // x value (0-1)
 
-        bool TestChance = Random.value < stopEnemyFocusChance * (targetBC.bcEnemy.focusedTime / maxEnemyFocusedTime);
+        bool isStoppingEnemyFocus = Random.value < stopEnemyFocusChance * (targetBC.bcEnemy.focusedTime / maxEnemyFocusedTime);
         bool isEnemyNearby = Mathf.Abs (targetBC.transform.position.x - targetBC.bcEnemy.transform.position.x) < ConfigManager.maxDashRange;
 
         if (enableSkills && meleeChance < Random.value && !isEnemyNearby) {
-            if (TestChance && targetBC.mana > targetBC.maxMana * 0.2f) {
+            if (isStoppingEnemyFocus && targetBC.mana > targetBC.maxMana * 0.2f) {
                 targetBC.SelectedSkillSlot = Random.Range (0, canUseSkill2 ? 2 : 1);
                 targetMedMultOverride = Random.Range (2, canKnockdown ? 4 : 3);
                 StartSkillPursuit ();
@@ -547,7 +545,7 @@ public class AIController : MonoBehaviour {
                 }
             }
         } else if (enableMelee) {
-            if (TestChance) {
+            if (isStoppingEnemyFocus) {
                 StartMeleePursuit ();
                 if (onAction != null) {
                     onAction.Invoke ("START MELEE PURSUIT");
@@ -796,10 +794,10 @@ public class AIController : MonoBehaviour {
                         return true;
                     }
 
-                    Vector3 rndPos = targetBC.transform.position;
-                    rndPos.x += (isLeftDir ? 1 : -1) * (ConfigManager.maxDashRange + targetBC.skillDataSmall.safeCastOffset);
+                    Vector3 awayPos = targetBC.transform.position;
+                    awayPos.x += (isLeftDir ? 1 : -1) * (ConfigManager.maxDashRange + targetBC.skillDataSmall.safeCastOffset);
                     if (isDashReady) {
-                        DashTo (rndPos);
+                        DashTo (awayPos);
                     }
                     return true;
                 }
@@ -965,9 +963,7 @@ public class AIController : MonoBehaviour {
 
     public float offensePrio {
         get {
-            float tempPrio = 0.5f;
-            tempPrio = Mathf.Clamp (((targetBC.health / targetBC.maxHealth) / ((targetBC.bcEnemy.health / targetBC.bcEnemy.maxHealth) + 0.001f)), 0.15f, 0.85f);
-            return tempPrio;
+            return Mathf.Clamp (((targetBC.health / targetBC.maxHealth) / ((targetBC.bcEnemy.health / targetBC.bcEnemy.maxHealth) + 0.001f)), 0.15f, 0.85f);
         }
     }
 

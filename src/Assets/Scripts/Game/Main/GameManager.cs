@@ -241,9 +241,6 @@ public class GameManager : BaseGameObject {
 	public static string mapId; // Static variable because we cannot pass values when loading new scene.
 	//
 
-
-	private static Dictionary<string, int> ame;
-
 	#endregion
 
 	#region METHODS
@@ -417,23 +414,23 @@ public class GameManager : BaseGameObject {
 				}
 			}
 
-			int defBossWins=ConfigManager.DATA_GAMESAVE["story"]["stage"].ToInt();
+			int storyStage=ConfigManager.DATA_GAMESAVE["story"]["stage"].ToInt();
 
 			// This should happen even when reattempting
 			if(isStory) // Don't need to track missions win/lose for Story mode
 			{
 				// Completed levels should not be worth so much
-				if (stageLevel==ConfigManager.maxStageLevel-defBossWins) {
+				if (stageLevel==ConfigManager.maxStageLevel-storyStage) {
 					rewardRep=ConfigManager.fixedRepReward;
 
-					if (defBossWins>0) {
+					if (storyStage>0) {
 						if (stageLevel>=10) {
 							SingletonGame<GPSManager>.Instance.UnLockAchievement(Achievement.achievementShadowCaptain);
 						} else if (stageLevel>=5) {
 							SingletonGame<GPSManager>.Instance.UnLockAchievement(Achievement.achievementShadowApprentice);
 						}
 
-						ConfigManager.DATA_GAMESAVE["story"]["stage"]=defBossWins-1;
+						ConfigManager.DATA_GAMESAVE["story"]["stage"]=storyStage-1;
 						ConfigManager.DATA_GAMESAVE["bosses"][char1Id]["unlocked"]=true;
 
 					} else { // This should be the winning state
@@ -956,7 +953,7 @@ public class GameManager : BaseGameObject {
 		char0.twnAlpha_Landing=twnAlpha_landingPlayer;
 		char0.hud=charHudLeft;
 		charHudLeft.owner=char0;
-		charHudLeft.imgAvatar.sprite=(Sprite)Resources.Load<Sprite>("Prefabs/GUI/Avatar/"+char0.name);
+		charHudLeft.imgAvatar.sprite=Resources.Load<Sprite>("Prefabs/GUI/Avatar/"+char0.name);
 		
 		char0.rangeIndicator=rangeIndicator0;
 		char0.rangeIndicator.gameObject.SetActive(false);
@@ -986,7 +983,7 @@ public class GameManager : BaseGameObject {
 		char1.twnAlpha_Landing=twnAlpha_landingBoss;
 		char1.hud=charHudRight;
 		charHudRight.owner=char1;
-		charHudRight.imgAvatar.sprite=(Sprite)Resources.Load<Sprite>("Prefabs/GUI/Avatar/"+char1.name);
+		charHudRight.imgAvatar.sprite=Resources.Load<Sprite>("Prefabs/GUI/Avatar/"+char1.name);
 		
 		char1.rangeIndicator=rangeIndicator1;
 		char1.rangeIndicator.gameObject.SetActive(true);
@@ -1463,7 +1460,7 @@ public class GameManager : BaseGameObject {
 		
 		mapId=mId;
 		if (EnvironmentManager.instance==null) {
-			GameObject go=(GameObject)Instantiate(Resources.Load<GameObject>("Prefabs/Environment/Maps/"+mapId));
+			GameObject go=Instantiate(Resources.Load<GameObject>("Prefabs/Environment/Maps/"+mapId));
 			go.name=mapId;
 		}
 		
