@@ -19,8 +19,8 @@ public class AdmobManager : Singleton<AdmobManager> {
 	public void Awake()
 	{
 		DontDestroyOnLoad (gameObject);
-		AdmobManager[] GCs = FindObjectsOfType<AdmobManager> ();
-		if (GCs.Length > 1) {
+		AdmobManager[] managers = FindObjectsOfType<AdmobManager> ();
+		if (managers.Length > 1) {
 			Destroy (gameObject);
 		}
 	}

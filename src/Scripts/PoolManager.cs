@@ -46,7 +46,7 @@ public static class PoolManager
 
         if (go == null)
         {
-            go = (GameObject)Object.Instantiate(prefab);
+            go = Object.Instantiate(prefab);
             pool.Add(go);
         }
 

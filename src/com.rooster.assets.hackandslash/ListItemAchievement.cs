@@ -16,7 +16,6 @@ public class ListItemAchievement : ListItem
 	public bool isUnlocked;
 	public bool isRevealed;
 	public bool isClaimed;
-	static Dictionary<string, int> aks;
 
 	public override void RenderItem (JsonData _itemData)
 	{

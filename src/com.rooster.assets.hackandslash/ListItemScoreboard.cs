@@ -38,7 +38,7 @@ public class ListItemScoreboard : ListItem
 	{
 		int curVal = int.Parse (txtValue.text);
 		if (curVal != toVal) {
-			twnNumber.@from = curVal;
+			twnNumber.from = curVal;
 			twnNumber.to = toVal;
 			twnNumber.duration = 0.3f;
 			twnNumber.delay = 1.2f;

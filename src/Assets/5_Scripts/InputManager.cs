@@ -115,10 +115,10 @@ public class InputManager : MonoBehaviour
 
     public bool isPointInRect(Vector2 point, RectTransform rect)
     {
-        Rect rect2 = RectTransformToScreenSpace(rect);
+        Rect screenRect = RectTransformToScreenSpace(rect);
 
-        if (point.x >= rect2.x && point.x <= rect2.x + rect2.width &&
-            point.y >= rect2.y && point.y <= rect2.y + rect2.height)
+        if (point.x >= screenRect.x && point.x <= screenRect.x + screenRect.width &&
+            point.y >= screenRect.y && point.y <= screenRect.y + screenRect.height)
         {
             return true;
         }
@@ -129,8 +129,6 @@ public class InputManager : MonoBehaviour
     public static Rect RectTransformToScreenSpace(RectTransform rectT)
     {
         Vector2 vecSize = Vector2.Scale(rectT.rect.size, rectT.lossyScale);
-        Rect rect = new Rect((Vector2)rectT.position - (vecSize * 0.5f), vecSize);
-
-        return rect;
+        return new Rect((Vector2)rectT.position - (vecSize * 0.5f), vecSize);
     }
 }

@@ -63,12 +63,12 @@ public class ButtonGift : MonoBehaviour
         {
             readyTime = DateTime.Today.AddDays(1);
             currentTime = DateTime.Now;
-            TimeSpan unbiasedRemaining = readyTime - currentTime;
-            if (unbiasedRemaining.TotalSeconds > 0)
+            TimeSpan remaining = readyTime - currentTime;
+            if (remaining.TotalSeconds > 0)
             {
-                txtTimer.text = string.Format("{0}:{1:D2}:{2:D2}", unbiasedRemaining.Hours,
-                    unbiasedRemaining.Minutes,
-                    unbiasedRemaining.Seconds);
+                txtTimer.text = string.Format("{0}:{1:D2}:{2:D2}", remaining.Hours,
+                    remaining.Minutes,
+                    remaining.Seconds);
             }
         }
 

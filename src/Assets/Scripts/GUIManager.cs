@@ -478,12 +478,10 @@ public class GUIManager : BaseGameObject {
         isNewStory = false;
 
         #region Init Heroes
-        List<string> tempIds = null;
-            tempIds = new List<string>();
+        List<string> tempIds = new List<string>();
             for (int i = 0; i < ConfigManager.CONFIG_Game["storyHeroes"].Count; i++)
             {
-                string heroId1 = ConfigManager.baseHeroIds[ConfigManager.CONFIG_Game["storyHeroes"][i].ToInt()];
-                tempIds.Add(heroId1);
+                tempIds.Add(ConfigManager.baseHeroIds[ConfigManager.CONFIG_Game["storyHeroes"][i].ToInt()]);
             }
         ConfigManager.currentHeroIds = tempIds.ToArray();
         ConfigManager.DATA_GAMESAVE["story"]["bosses"] = LitJson.JsonMapper.ToObject("[]");
@@ -851,7 +849,6 @@ public class GUIManager : BaseGameObject {
         eventSystem.enabled = !isDisabled;
     }
 
-    static Dictionary<string, int> aln;
     public void InitStoryEnemyBtns()
     {
         GameObject enemyBtnObj = Resources.Load("Prefabs/GUI/StoryEnemyButton") as GameObject;

@@ -81,7 +81,7 @@ public class EnvironmentManager : MonoBehaviour
 		int lastId = -1;
 		GameObject grassPrf = Resources.Load<GameObject>("Prefabs/Environment/GrassPrefab");
 		
-		float g = -GameManager.mapWidth / 2f - gap;
+		float grassX = -GameManager.mapWidth / 2f - gap;
 
 		do
 		{
@@ -91,13 +91,13 @@ public class EnvironmentManager : MonoBehaviour
 				continue;
 			}
 			lastId = id;
-			GameObject grass = (GameObject)Instantiate(grassPrf);
+			GameObject grass = Instantiate(grassPrf);
 			grass.transform.parent = grassContainer;
-			grass.transform.localPosition = new Vector3(g,0.44f,0);
+			grass.transform.localPosition = new Vector3(grassX,0.44f,0);
 			grass.GetComponent<MeshRenderer>().material.mainTexture = arrGrassTx[id];
-			g += Random.Range(grassGap[0], grassGap[1]);
+			grassX += Random.Range(grassGap[0], grassGap[1]);
 			
-		} while (g < GameManager.mapWidth / 2f + gap);
+		} while (grassX < GameManager.mapWidth / 2f + gap);
 	}
 
 	public static EnvironmentManager instance;

@@ -290,17 +290,13 @@ public static class ExtensionMethods
 	
 	public static string GetKeyByIndex(this JsonData jsonData, int index)
 	{
-		string key = null;
-		
 		IEnumerable<string> keys = ((IDictionary)jsonData).Keys as IEnumerable<string>;
 		List<string> keysList = new List<string>(keys);
 		if (index > keysList.Count - 1)
 		{
 			return null;
 		}
-		key = keysList[index];
-		
-		return key;
+		return keysList[index];
 	}
 	
 	public static JsonData Shuffle(this JsonData jsonData, bool apply = false)
@@ -418,8 +414,7 @@ public static class ExtensionMethods
 			}
 			else
 			{
-				JsonData temp = new JsonData(obj);
-				return iList.IndexOf(temp);
+				return iList.IndexOf(new JsonData(obj));
 			}
 		}
 		else
@@ -463,23 +458,17 @@ public static class ExtensionMethods
 	/// <param name="resetPos">If set to <c>true</c> reset position.</param>
 	public static T InstantiatePrefab<T>(this GameObject go, GameObject itemPrefab, bool resetScale = true, bool resetPos = true) where T : class
 	{
-		T item = null;
-		
 		GameObject itemGO = InstantiatePrefab(go, itemPrefab, resetScale, resetPos);
 		if (typeof(T) != typeof(GameObject) && itemGO.GetComponent(typeof(T)) == null)
 		{
 			itemGO.AddComponent(typeof(T));
 		}
-		item = typeof(T) == typeof(GameObject) ? itemGO as T : itemGO.GetComponent(typeof(T)) as T;
-		
-		return item;
+		return typeof(T) == typeof(GameObject) ? itemGO as T : itemGO.GetComponent(typeof(T)) as T;
 	}
 	
 	public static GameObject InstantiatePrefab(this GameObject go, GameObject itemPrefab, bool resetScale = true, bool resetPos = true)
 	{
-		GameObject itemGO = null;
-		
-		itemGO = GameObject.Instantiate(itemPrefab) as GameObject;
+		GameObject itemGO = GameObject.Instantiate(itemPrefab);
 		itemGO.transform.parent = go.transform;
 		if (resetScale)
 		{

@@ -11,7 +11,7 @@ public class FBManager : SingletonGame<FBManager>
 
 	public string oneSignalId;
 	
-	[Header("AdFlyer Settings")]
+	[Header("AppsFlyer Settings")]
 	public string adFlyerKey;
 	
 	// Use this for initialization

@@ -106,7 +106,7 @@ public class FormStory : FormBase
 	{
 		base.Awake();
 		ssrChars.onSelectionChange += onSelectionChange_chars;
-		twns_heroIntro = formTabs[2].transform.Find("Container").GetComponentsInChildren<UITweener>();
+		twns_heroIntro = formTabs[(int)Tab.HERO_INTRO].transform.Find("Container").GetComponentsInChildren<UITweener>();
 	}
 	
 	void onSelectionChange_chars()
@@ -219,9 +219,9 @@ public class FormStory : FormBase
 			float oriRep = ConfigManager.DATA_GAMESAVE["rep"].ToFloat();
 			ConfigManager.DATA_GAMESAVE = ConfigManager.LoadConfig("GameSave");
 			if (ConfigManager.DATA_GAMESAVE["gold"].ToFloat() < oriGold)
-				ConfigManager.DATA_GAMESAVE["gold"] = (double)oriGold;
+				ConfigManager.DATA_GAMESAVE["gold"] = oriGold;
 			if (ConfigManager.DATA_GAMESAVE["rep"].ToFloat() < oriRep)
-				ConfigManager.DATA_GAMESAVE["rep"] = (double)oriRep;
+				ConfigManager.DATA_GAMESAVE["rep"] = oriRep;
 			ConfigManager.SaveGame();
 			
 			GUIManager.instance.ReloadScene();

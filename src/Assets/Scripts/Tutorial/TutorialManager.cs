@@ -50,9 +50,6 @@ public class TutorialManager : MonoBehaviour {
 	void Start(){
 	}
 
-	static Dictionary<string, int> all = new Dictionary<string, int>();
-	static Dictionary<string, int> alm = new Dictionary<string, int>();
-
 	// Update is called once per frame
 	void Update () {
 		if(currentTutGap > 0){
@@ -281,7 +278,7 @@ public class TutorialManager : MonoBehaviour {
 		}
 
 		if(dialogData.ContainsKey("action")){
-			listeningTutAction = (TutorialAction)(int)Enum.Parse(typeof(TutorialAction), dialogData["action"].ToString());
+			listeningTutAction = (TutorialAction)Enum.Parse(typeof(TutorialAction), dialogData["action"].ToString());
 
 			switch (listeningTutAction) {
 				case TutorialAction.MoveBackward:

@@ -58,9 +58,8 @@ public class FormEquip : FormBase {
 		for (int i = 0; i < ConfigManager.CONFIG_Equips["emblem"].Count; i++) {
 			string key = ConfigManager.CONFIG_Equips["emblem"].GetKeyByIndex(i);
 			int quantity = ConfigManager.DATA_GAMESAVE["equipped"]["emblems"][key].ToInt();
-			JsonData data = new JsonData();
 			JsonData emblemData = ConfigManager.CONFIG_Equips["emblem"][key];
-			data = emblemData.CloneData();
+			JsonData data = emblemData.CloneData();
 			data["id"] = key;
 			data["quantity"] = quantity;
 			datas.Add(data);
@@ -205,11 +204,11 @@ public class FormEquip : FormBase {
 			if (_selectedItem != null) {
 				_selectedItem.MarkSelected(true);
                 
-				string newUpgradeId = _selectedItem.itemData["id"].ToString();
+				string newEmblemId = _selectedItem.itemData["id"].ToString();
 
-				int quantity = ConfigManager.DATA_GAMESAVE["equipped"]["emblems"][newUpgradeId].ToInt();
+				int quantity = ConfigManager.DATA_GAMESAVE["equipped"]["emblems"][newEmblemId].ToInt();
 				if (quantity > 0) {
-					ConfigManager.DATA_GAMESAVE["equipped"]["emblem"] = newUpgradeId;
+					ConfigManager.DATA_GAMESAVE["equipped"]["emblem"] = newEmblemId;
 					ConfigManager.SaveGame();
 
 					equippedItem = _selectedItem;
@@ -220,14 +219,14 @@ public class FormEquip : FormBase {
 				
 				btnBuy.gameObject.SetActive(true);
 
-                selectedEmblemId = newUpgradeId;
+                selectedEmblemId = newEmblemId;
 
 				imgEmblem.gameObject.SetActive(true);
 
-				imgEmblem.sprite = Resources.Load<Sprite>("Prefabs/GUI/Equip/Emblem/" + newUpgradeId);
+				imgEmblem.sprite = Resources.Load<Sprite>("Prefabs/GUI/Equip/Emblem/" + newEmblemId);
 				imgEmblemGlow.sprite = imgEmblem.sprite;
 
-                RenderListStats(newUpgradeId);
+                RenderListStats(newEmblemId);
 
 				twnAlpha_emblemFlash.PlayFromStart();
 				frEmblem.Play();

@@ -42,7 +42,7 @@ public class FormStats : FormBase {
         {
             itemData["desc"] = "Upgrade: " + ConfigManager.CONFIG_Upgrades[i]["desc"].ToString() + "?";
 			itemData["incr"] = "+" + (total + ConfigManager.CONFIG_Upgrades[i]["incr"][level].ToFloat()) + "%";
-            itemData["gold"] = (double)(ConfigManager.CONFIG_Upgrades[i]["gold"][level].ToFloat() * 0.5f);
+            itemData["gold"] = ConfigManager.CONFIG_Upgrades[i]["gold"][level].ToFloat() * 0.5f;
         } else {
             itemData["desc"] = ConfigManager.CONFIG_Upgrades[i]["desc"].ToString() + ".";
 			itemData["incr"] = "+" + total + "%";
