@@ -116,7 +116,7 @@ namespace UnityEngine
                 }
                 else
                 {
-                    ex = m12 < 0f ? (float)Math.PI / 2f : -(float)Math.PI / 2f;
+                    ex = m12 < 0f ? Mathf.PI / 2f : -Mathf.PI / 2f;
                     ey = (float)Math.Atan2(-2f * (x * z - w * y), 1f - 2f * (y * y + z * z));
                     ez = 0f;
                 }
